@@ -8,7 +8,7 @@ using System;
 using Project.Common;
 using Project.StudyHome;
 using System.Linq;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using Project.Home;
 
 

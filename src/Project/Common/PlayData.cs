@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Newtonsoft.Json;
 using ToolSystem;
-using ChatGPTConnection;
+using static ChatGPTConnection;
 
 namespace Project.Common
 {
@@ -4186,6 +4186,11 @@ namespace Project.Common
             AITalk_SG_Score = 0;
             AITalk_SC_Score = 0;
             AITalk_MaxSpeech = 0;
+            AITalk_SpeechCount = 0;
+        }
+
+        public void ResetAITalkSpeechCount()
+        {
             AITalk_SpeechCount = 0;
         }
 

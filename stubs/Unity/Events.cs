@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine's UnityEngine.Events: UnityAction and UnityEvent (runtime listeners only).
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>Listener list; Invoke calls the listeners in the order they were added.</summary>
+    public class UnityEvent
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => calls.Add(call);
+        public void Invoke() { foreach (var call in calls.ToArray()) call(); }
+    }
+
+    /// <summary>Listener list with one argument.</summary>
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void Invoke(T0 arg0) { foreach (var call in calls.ToArray()) call(arg0); }
+    }
+}
