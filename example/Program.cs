@@ -4,6 +4,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -60,42 +62,57 @@ public static class Program
     }
 }
 
-/// <summary>The typed commands.</summary>
-public static class Commands
+/// <summary>The typed commands: each is the public static method of its name taking the rest
+/// of the line; other files of the example add theirs.</summary>
+public static partial class Commands
 {
     public static bool Run(string line)
     {
         string[] parts = line.Split(' ', 2);
-        string arg = parts.Length > 1 ? parts[1].Trim() : "";
-        switch (parts[0])
+        MethodInfo command = typeof(Commands).GetMethods(BindingFlags.Public | BindingFlags.Static)
+            .FirstOrDefault(m => m.Name.ToLowerInvariant() == parts[0] && m.Name != nameof(Run));
+        if (command == null) return false;
+        try
         {
-            case "scene":
-                UnityEngine.SceneManagement.SceneManager.LoadScene(arg);
-                EngineHost.Tick();
-                return true;
-            case "click":
-                Click(arg);
-                return true;
-            case "type":
-                string[] typed = arg.Split(' ', 2);
-                Find(typed[0]).GetComponent<InputField>().text = typed.Length > 1 ? typed[1] : "";
-                return true;
-            case "toggle":
-                string[] toggled = arg.Split(' ', 2);
-                Find(toggled[0]).GetComponent<Toggle>().isOn = toggled.Length > 1 && toggled[1].Trim() == "on";
-                return true;
-            case "wait":
-                EngineHost.RunFor(float.Parse(arg, CultureInfo.InvariantCulture));
-                return true;
-            case "show":
-                foreach (GameObject root in Scenes.Roots())
-                    Show(root.transform, root.name);
-                return true;
+            command.Invoke(null, new object[] { parts.Length > 1 ? parts[1].Trim() : "" });
         }
-        return false;
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        return true;
     }
 
-    static GameObject Find(string path)
+    public static void Scene(string name)
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+        EngineHost.Tick();
+    }
+
+    public static void Type(string arg)
+    {
+        string[] typed = arg.Split(' ', 2);
+        Find(typed[0]).GetComponent<InputField>().text = typed.Length > 1 ? typed[1] : "";
+    }
+
+    public static void Toggle(string arg)
+    {
+        string[] toggled = arg.Split(' ', 2);
+        Find(toggled[0]).GetComponent<Toggle>().isOn = toggled.Length > 1 && toggled[1].Trim() == "on";
+    }
+
+    public static void Wait(string seconds)
+    {
+        EngineHost.RunFor(float.Parse(seconds, CultureInfo.InvariantCulture));
+    }
+
+    public static void Show(string arg)
+    {
+        foreach (GameObject root in Scenes.Roots())
+            Show(root.transform, root.name);
+    }
+
+    public static GameObject Find(string path)
     {
         GameObject obj = GameObject.Find(path);
         if (obj == null) throw new ArgumentException("no active object " + path);

@@ -171,8 +171,7 @@ public class PlayDataTests : EngineTest
     {
         var account = new AccountLoginResponse
         {
-            ModelLLM = (int)PlayData.LLMMODEL.OPENAI, ModelSTT = (int)PlayData.STTMODEL.AZURE,
-            TalkFeedbackModelLLM = (int)PlayData.TalkFeedBackLLMMODEL.CLAUDE,
+            ModelLLM = "OPENAI", ModelSTT = "2", TalkFeedbackModelLLM = "CLAUDE",
             ModelNameLLM = "chat-model", ModelNameSTT = "stt-model", TalkFeedbackModelNameLLM = "fb-model",
             encryptedApiKey = "openai-key", encryptedAzureApiKey = "azure-key",
         };
@@ -182,16 +181,16 @@ public class PlayDataTests : EngineTest
         Assert.Equal("azure-key", pd.GetApiSTTKey());
         Assert.Equal("", pd.GetTalkFeedbackApiNameLLM());
 
-        account.ModelLLM = (int)PlayData.LLMMODEL.AZURE;
-        account.ModelSTT = (int)PlayData.STTMODEL.OPENAI;
-        account.TalkFeedbackModelLLM = (int)PlayData.TalkFeedBackLLMMODEL.AZURE;
+        account.ModelLLM = "AZURE";
+        account.ModelSTT = "OPENAI";
+        account.TalkFeedbackModelLLM = "unknown";
         Assert.Equal("https://llm-resource.openai.example/openai/deployments/chat-model/chat/completions?api-version=2025-01-01-preview", pd.GetApiNameLLM());
         Assert.Equal("https://api.openai.com/v1/audio/transcriptions", pd.GetApiNameSTT());
         Assert.Equal("openai-key", pd.GetApiSTTKey());
         Assert.Equal("https://llm-resource.openai.example/openai/deployments/fb-model/chat/completions?api-version=2025-01-01-preview", pd.GetTalkFeedbackApiNameLLM());
 
         // A number outside the enum still parses, so it takes no endpoint rather than AZURE.
-        account.ModelLLM = 9;
+        account.ModelLLM = "9";
         Assert.Equal("", pd.GetApiNameLLM());
     }
 

@@ -77,9 +77,9 @@ namespace Project.Common {
 			public string encryptedApiKey;
 			public string encryptedAzureOpenApiKey;
 			public string encryptedAzureApiKey;
-			public int ModelLLM;
-			public int ModelSTT;
-			public int TalkFeedbackModelLLM;
+			public string ModelLLM;
+			public string ModelSTT;
+			public string TalkFeedbackModelLLM;
 			public string ModelNameLLM;
 			public string ModelNameSTT;
 			public string TalkFeedbackModelNameLLM;
