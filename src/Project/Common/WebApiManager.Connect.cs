@@ -219,6 +219,9 @@ namespace Project.Common {
 			if (response != null)
 			{
 				PlayData.Instance.accountLoginResponseData = response;
+				// AccountLogout logs in again with these when the session ID is lost
+				PlayData.Instance.LoginId = loginId;
+				PlayData.Instance.OrganizationCode = code;
 			}
 			result?.Invoke(response, apiConnection);
 		}
