@@ -63,6 +63,8 @@ public class AIConversationRreturnModalController : MonoBehaviour
         m_micBtn.onClick.AddListener(() =>  StartCoroutine(ChangeMicPage()));
         m_charaBtn.onClick.AddListener(() => StartCoroutine(ChangeCharPage()));
         m_charaBackBtn.onClick.AddListener(() => StartCoroutine(BackModal(m_characterChange.gameObject)));
+        m_silentModeHeadsController.CheckVisibility();
+        m_isSilentModeHeadsActive = m_silentModeHeadsController.gameObject.activeSelf;
         
         // Order matters here. ReturnSetup fills the three IDs that both later calls pass to
         // ReadBackUpData. SetDefaultCharacterName must run before SetCharacterInfoModal, which
@@ -359,7 +361,7 @@ public class AIConversationRreturnModalController : MonoBehaviour
     {
         m_materialInfoText.text = teachingMaterialsName + "|" + bookName + "|" + unitName;
         m_materialName = teachingMaterialsName;
-        m_unitName = bookName;
+        m_unitName = unitName;
      
     }
     private void SetContentsName(string contentsName)
