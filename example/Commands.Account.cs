@@ -10,6 +10,8 @@ public static partial class Commands
     {
         string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length != 3) throw new ArgumentException("usage: login LOGINID PASSWORD CODE");
+        // The organisation's login screen, outside these scripts, puts the app in its organisation mode.
+        PlayData.Instance.IsEnvisionFlag = true;
         bool done = false;
         string error = null;
         WebApiManager.AccountLoginResponse response = null;

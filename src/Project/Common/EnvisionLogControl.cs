@@ -338,8 +338,7 @@ namespace Project.Common
                         break;
                 }
 
-                // This throws if Command is null.
-                if (details.Command.Equals("HelpSentence"))
+                if ("HelpSentence".Equals(details.Command))
                 {
                     isHelpSentence = true;
                 }

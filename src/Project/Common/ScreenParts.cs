@@ -10,7 +10,10 @@ namespace Project.Common
     /// </summary>
     public static class ResourceAccessor
     {
-        private static readonly Dictionary<string, Func<GameObject>> s_builders = new Dictionary<string, Func<GameObject>>();
+        private static readonly Dictionary<string, Func<GameObject>> s_builders = new Dictionary<string, Func<GameObject>>
+        {
+            { LogLayouts.LOG_LAYOUT, LogLayouts.BuildLog },
+        };
         private static readonly Dictionary<string, GameObject> s_loaded = new Dictionary<string, GameObject>();
 
         /// <summary>Registers how the named prefab is built (a hierarchy made an asset with EngineHost.MakeAsset).</summary>
@@ -147,6 +150,8 @@ namespace Project.Common
         /// <summary>A button (Image, Button and a child "Text" showing the label), anchored by type.</summary>
         public static RectTransform Make(string name, InterfaceRectTransformType type, Vector2 position, Vector2 size, string label)
         {
+            // The debug overlay's log layouts are loaded right after its buttons are made.
+            DebugLayouts.Make();
             var obj = new GameObject(name);
             obj.AddComponent<Image>();
             obj.AddComponent<Button>();
@@ -213,7 +218,7 @@ namespace Project.Common
     /// </summary>
     public class DebugJuliusVoiceLevelEdit : MonoBehaviour
     {
-        [SerializeField] private Button m_closeButton;
+        [SerializeField] internal Button m_closeButton;
 
         /// <summary>Calls the open callback now and the close one when the screen closes.</summary>
         public void Init(Action open_callback, Action close_callback)
