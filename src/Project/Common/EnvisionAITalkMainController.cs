@@ -1598,7 +1598,6 @@ namespace Project.Common
 			if(string.IsNullOrEmpty(result))
 			{
 			    addRetryRecordDetails();
-			    addRecordDetails(true);
 			    _isReset = true;
 			    isCharTurn = false;
 			    sendEndFlag = false;
