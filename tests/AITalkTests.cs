@@ -18,25 +18,14 @@ public class AITalkTests : EngineTest
     const string Layout = "uGuiCanvas/Main/root_envision_aitalk_story_layout_root(Clone)/";
     const string Park = "I went to the park with my sister.";
     const string Soccer = "I am going to play soccer with my friends.";
-    readonly Dictionary<string, string> hosts = EngineHost.HostMap;
-    readonly List<string> logs = new List<string>();
     string uuid;
 
     public AITalkTests()
     {
         StandInServers.Use();
-        Application.logMessageReceived += OnLog;
         JuliusManager.Instance.Clear();
     }
 
-    public override void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        EngineHost.HostMap = hosts;
-        base.Dispose();
-    }
-
-    void OnLog(string condition, string stackTrace, LogType type) => logs.Add(condition);
 
     static bool MicOpen => JuliusManager.GetStatus() == JuliusManager.Status.Start;
 
@@ -182,7 +171,7 @@ public class AITalkTests : EngineTest
         {
             File.WriteAllText(file, prompt);
         }
-        Assert.Equal(2, logs.Count(l => l.StartsWith("摘出確認")));
+        Assert.Equal(2, Logs.Count(l => l.StartsWith("摘出確認")));
         Assert.Contains("チケットをお返しいたします", GameObject.Find("uGuiCanvas/Envision_ErrorPopup(Clone)/Window/Message").GetComponent<Text>().text);
 
         Commands.Click("uGuiCanvas/Envision_ErrorPopup(Clone)/Window/OkButton");

@@ -7,25 +7,6 @@ using Xunit;
 
 public class DebugOverlayTests : EngineTest
 {
-    readonly bool debugBuild = EngineHost.IsDebugBuild;
-    readonly Dictionary<string, string> hosts = EngineHost.HostMap;
-    readonly List<string> logs = new List<string>();
-
-    public DebugOverlayTests()
-    {
-        Application.logMessageReceived += Log;
-    }
-
-    void Log(string condition, string stackTrace, LogType type) => logs.Add(condition);
-
-    public override void Dispose()
-    {
-        Application.logMessageReceived -= Log;
-        EngineHost.IsDebugBuild = debugBuild;
-        EngineHost.HostMap = hosts;
-        base.Dispose();
-    }
-
     [Fact]
     public void PopupShowsTheErrorSpriteUntilTheFieldIsEditedAndHandsBackTheTypedCode()
     {
@@ -44,8 +25,8 @@ public class DebugOverlayTests : EngineTest
         Assert.Equal(("input_normal", "input_normal"), Sprites());
         Assert.Equal(("ORG-1234", "Ken"), (popup.GetCode(), popup.GetNickname()));
         // The code reaches the log only as asterisks.
-        Assert.Contains("入力:********", logs);
-        Assert.DoesNotContain(logs, l => l.Contains("ORG-1234"));
+        Assert.Contains("入力:********", Logs);
+        Assert.DoesNotContain(Logs, l => l.Contains("ORG-1234"));
     }
 
     /// <summary>The AI talk screen of a debug build, after login and the lesson choice, with its mic open.</summary>
@@ -90,7 +71,7 @@ public class DebugOverlayTests : EngineTest
         Assert.True(JuliusManager.Speak("I went to the park with my sister."));
         Assert.True(EngineHost.RunUntil(PopupManager.IsExistPopUp, 60));
         // Five tries (the first and four retries), then the learner is asked.
-        Assert.Equal(5, logs.Count(l => l == "FBをリトライ"));
+        Assert.Equal(5, Logs.Count(l => l == "FBをリトライ"));
         Assert.Contains("接続が混雑しているようです", GameObject.Find("uGuiCanvas/Envision_OkCancelMiddleBluePopup(Clone)/Window/Message").GetComponent<Text>().text);
 
         // Back to OFF (TranslationRetry, ReturnTicket, OFF), the retry answers and scores the line.
@@ -98,6 +79,6 @@ public class DebugOverlayTests : EngineTest
         Assert.Equal(0, PlayData.Instance.raiseExceptionCurrentState);
         Commands.Click("uGuiCanvas/Envision_OkCancelMiddleBluePopup(Clone)/Window/OkButton");
         Assert.True(EngineHost.RunUntil(() => PlayData.Instance.DebugFeedBackLogList.Count == 1, 60));
-        Assert.Equal(5, logs.Count(l => l == "FBをリトライ"));
+        Assert.Equal(5, Logs.Count(l => l == "FBをリトライ"));
     }
 }

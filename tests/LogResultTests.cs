@@ -105,30 +105,22 @@ public class LogResultTests : EngineTest
     [Fact]
     public void TheTalkScreensLogButtonOpensTheLogAndItsCloseButtonGoesBackToTheTalk()
     {
-        var hosts = EngineHost.HostMap;
         StandInServers.Use();
-        try
-        {
-            Commands.Login("student01 pass01 ORG001");
-            Commands.Lesson("101");
-            pd.m_playCharacterID = 9;
-            LoadScene("EnvisionAITalk");
-            Assert.True(EngineHost.RunUntil(() => JuliusManager.GetStatus() == JuliusManager.Status.Start, 60));
+        Commands.Login("student01 pass01 ORG001");
+        Commands.Lesson("101");
+        pd.m_playCharacterID = 9;
+        LoadScene("EnvisionAITalk");
+        Assert.True(EngineHost.RunUntil(() => JuliusManager.GetStatus() == JuliusManager.Status.Start, 60));
 
-            Commands.Click("uGuiCanvas/Main/root_envision_aitalk_story_layout_root(Clone)/LogButton");
-            EngineHost.RunFor(0.5f);
-            GameObject log = GameObject.Find("uGuiCanvas/Main/" + LogLayout + "(Clone)");
-            Assert.Equal(new[] { "Hello! Nice to meet you. What did you do last weekend?" }, Nodes(log).Select(Line));
+        Commands.Click("uGuiCanvas/Main/root_envision_aitalk_story_layout_root(Clone)/LogButton");
+        EngineHost.RunFor(0.5f);
+        GameObject log = GameObject.Find("uGuiCanvas/Main/" + LogLayout + "(Clone)");
+        Assert.Equal(new[] { "Hello! Nice to meet you. What did you do last weekend?" }, Nodes(log).Select(Line));
 
-            Commands.Click("uGuiCanvas/Main/" + LogLayout + "(Clone)/CloseButton");
-            Assert.True(EngineHost.RunUntil(() => !ResourceAccessor.Exist(LogLayout), 2));
-            Assert.True(log == null);
-            Assert.True(EngineHost.RunUntil(() => JuliusManager.GetStatus() == JuliusManager.Status.Start, 5));
-        }
-        finally
-        {
-            EngineHost.HostMap = hosts;
-        }
+        Commands.Click("uGuiCanvas/Main/" + LogLayout + "(Clone)/CloseButton");
+        Assert.True(EngineHost.RunUntil(() => !ResourceAccessor.Exist(LogLayout), 2));
+        Assert.True(log == null);
+        Assert.True(EngineHost.RunUntil(() => JuliusManager.GetStatus() == JuliusManager.Status.Start, 5));
     }
 
     [Theory]

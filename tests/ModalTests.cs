@@ -15,7 +15,6 @@ public class ModalTests : EngineTest
     const string Ai = "uGuiCanvas/AIConversationModal/", Back = "uGuiCanvas/AIConversationReturnModal/", Vocab = "uGuiCanvas/VocabularyPortalModal/";
     const string Popup = "uGuiCanvas/Envision_OkCancelMiddleBluePopup(Clone)/Window/";
     readonly PlayData pd;
-    readonly Dictionary<string, string> hosts = EngineHost.HostMap;
     readonly List<ContentCharacterList> characters = new List<ContentCharacterList>
     {
         new ContentCharacterList { characterId = 9, characterNameEn = "EmmyTeacher", characterNameJp = "エミー先生" },
@@ -26,25 +25,6 @@ public class ModalTests : EngineTest
     {
         StandInServers.Use();
         pd = PlayData.Instance;
-    }
-
-    public override void Dispose()
-    {
-        EngineHost.HostMap = hosts;
-        base.Dispose();
-    }
-
-    static void Run(IEnumerator call)
-    {
-        bool done = false;
-        EngineHost.RunCoroutine(Then(call, () => done = true));
-        Assert.True(EngineHost.RunUntil(() => done, 20), "the call did not end");
-    }
-
-    static IEnumerator Then(IEnumerator call, System.Action end)
-    {
-        yield return call;
-        end();
     }
 
     static void Login() => Run(WebApiManager.Instance.AccountLogin("student01", "pass01", "", "ORG001"));

@@ -13,32 +13,12 @@ using static Project.Common.WebApiManager;
 public class WebApiTests : EngineTest
 {
     readonly WebApiManager api;
-    readonly Dictionary<string, string> hosts = EngineHost.HostMap;
 
     public WebApiTests()
     {
         StandInServers.Use();
         new GameObject("uGuiCanvas");
         api = WebApiManager.Instance;
-    }
-
-    public override void Dispose()
-    {
-        EngineHost.HostMap = hosts;
-        base.Dispose();
-    }
-
-    static void Run(IEnumerator call)
-    {
-        bool done = false;
-        EngineHost.RunCoroutine(Then(call, () => done = true));
-        Assert.True(EngineHost.RunUntil(() => done, 20), "the call did not end");
-    }
-
-    static IEnumerator Then(IEnumerator call, Action end)
-    {
-        yield return call;
-        end();
     }
 
     AccountLoginResponse Login(string pw = "pass01", List<Error> errors = null)
