@@ -1,6 +1,5 @@
 using Project.Common;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class InputLoginTests : EngineTest

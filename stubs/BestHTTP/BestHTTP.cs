@@ -1,6 +1,4 @@
 // Stand-in for the BestHTTP package: only its LitJson mapper is called, handed on to the LitJson package.
-namespace BestHTTP { }
-
 namespace BestHTTP.JSON.LitJson
 {
     /// <summary>Object to JSON text with the LitJson package.</summary>

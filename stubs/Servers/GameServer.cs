@@ -1,5 +1,5 @@
-// Stand-in for the game's web API server: accounts, sessions, tickets, lessons, settings and
-// purchases kept in memory, each reply in the envelope {status, session_id, error_code, message, data}.
+// Stand-in for the game's web API server: accounts, sessions, tickets, lessons and settings kept
+// in memory, purchases always refused, each reply in the envelope {status, session_id, error_code, message, data}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,6 @@ namespace StandIn
             public int OrganizationId, Tickets, ExTickets, AgreedTerms;
             public int[] Affiliations = new int[0];
             public bool VoiceAuto = true;
-            public HashSet<string> Purchases = new HashSet<string>();
         }
 
         /// <summary>Teaching materials: id → name and unit titles (unit id = material id * 100 + number).</summary>
@@ -72,12 +71,6 @@ namespace StandIn
         /// <summary>True for a plain API key that this server's logins hand out.</summary>
         public bool IsIssuedKey(string plainKey) => plainKey == openAiKey || plainKey == azureOpenAiKey || plainKey == azureKey;
 
-        /// <summary>For tests: the account's store confirms the purchase with this receipt.</summary>
-        public void GrantPurchase(string loginId, string receipt)
-        {
-            lock (accounts) accounts.First(a => a.LoginId == loginId).Purchases.Add(receipt);
-        }
-
         protected override Response Handle(Request request)
         {
             JObject body;
@@ -118,14 +111,12 @@ namespace StandIn
                         return Reply(new { name = account.Name });
                     case "/api/admincmd/cheat": return Cheat(account, (string)body["command"]);
                     case "/api/billing/make_azuread_token": return Reply(new { token = NewId() });
-                    case "/api/billing/list": return Reply(new { purchases = account.Purchases });
+                    case "/api/billing/list": return Reply(new { purchases = new string[0] });
                     case "/api/billing/purchase_android":
                     case "/api/billing/purchase_ios":
                     case "/api/billing/purchase_microsoft":
-                        string receipt = (string)body["receipt"];
-                        return account.Purchases.Contains(receipt)
-                            ? Reply(new { receipt, paid = true })
-                            : Fail(NG, 402, "購入を確認できませんでした。");
+                        // No payment is ever made here: every purchase is refused.
+                        return Fail(NG, 402, "購入を確認できませんでした。");
                     case "/api/collaboration/collabo_list":
                         int genre = (int)body["genre"];
                         return Reply(new { collaboList = Collabos.Where(c => c.Value.Genre == genre).Select(c => new { id = c.Key, title = c.Value.Title }) });

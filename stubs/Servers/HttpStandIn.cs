@@ -12,7 +12,7 @@ namespace StandIn
 {
     public sealed class Request
     {
-        public string Method, Path, Query;
+        public string Path;
         public NameValueCollection Headers;
         public byte[] Body;
         public string Text => Encoding.UTF8.GetString(Body);
@@ -70,9 +70,7 @@ namespace StandIn
                 context.Request.InputStream.CopyTo(body);
                 response = Handle(new Request
                 {
-                    Method = context.Request.HttpMethod,
                     Path = context.Request.Url.AbsolutePath,
-                    Query = context.Request.Url.Query,
                     Headers = context.Request.Headers,
                     Body = body.ToArray(),
                 });

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace ToolSystem { }
-
 namespace ToolSystem.Gfx
 {
     /// <summary>A pack of UV sheets that a layout's image tags use.</summary>
@@ -28,14 +26,10 @@ namespace ToolSystem.Gfx
     public class AbsoluteLayout
     {
         const int AnimFrames = 30;
-        readonly List<AbsoluteLayout> views;
+        readonly List<AbsoluteLayout> views = new List<AbsoluteLayout>();
         float stopTime = float.MinValue;
 
-        public AbsoluteLayout(string id, params AbsoluteLayout[] views)
-        {
-            ID = id;
-            this.views = views.ToList();
-        }
+        public AbsoluteLayout(string id) { ID = id; }
 
         public string ID { get; }
         public int viewCount => views.Count;

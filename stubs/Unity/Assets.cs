@@ -79,7 +79,6 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         /// <summary>The file's text (a UTF-8 byte order mark is dropped).</summary>

@@ -27,10 +27,10 @@ namespace UnityEngine
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        /// <summary>Destroys the object at the end of the frame, or after t seconds of game time.</summary>
-        public static void Destroy(Object obj, float t = 0f)
+        /// <summary>Destroys the object at the end of the frame.</summary>
+        public static void Destroy(Object obj)
         {
-            if (obj != null) EngineHost.pending.Add((obj, Time.now + t));
+            if (obj != null) EngineHost.pending.Add((obj, Time.now));
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -51,10 +51,9 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone.Make(original, null, false);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone.Make(original, null);
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
-            => (T)Clone.Make(original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone.Make(original, parent);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -342,8 +341,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     /// <summary>AddComponent adds the required component first when it is missing.</summary>
@@ -441,7 +439,7 @@ namespace UnityEngine
     /// <summary>Instantiate: a deep copy of a hierarchy with references inside it pointing into the copy.</summary>
     static class Clone
     {
-        internal static Object Make(Object original, Transform parent, bool worldPositionStays)
+        internal static Object Make(Object original, Transform parent)
         {
             GameObject src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
@@ -449,7 +447,7 @@ namespace UnityEngine
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component) Copy(pair.Key, pair.Value, map);
             root.name = src.name + "(Clone)";
-            if (parent != null) root.transform.SetParent(parent, worldPositionStays);
+            if (parent != null) root.transform.SetParent(parent, false);
             else EngineHost.AddRoot(root);
             EngineHost.Activate(root);
             return map[original];

@@ -153,7 +153,6 @@ namespace UnityEngine
         static void Attach()
         {
             if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
-            context.thread = Thread.CurrentThread;
         }
 
         internal static void AddRoot(GameObject go)
@@ -249,23 +248,8 @@ namespace UnityEngine
         sealed class MainContext : SynchronizationContext
         {
             readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
-            internal Thread thread;
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Thread.CurrentThread == thread)
-                {
-                    d(state);
-                    return;
-                }
-                using var done = new ManualResetEventSlim();
-                Post(s => { try { d(s); } finally { done.Set(); } }, state);
-                done.Wait();
-            }
-
-            public override SynchronizationContext CreateCopy() => this;
 
             internal void Pump()
             {
@@ -283,7 +267,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {

@@ -38,7 +38,7 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion
     {
-        public float x, y, z, w;
+        public float x, w;
 
         public static Quaternion identity => new Quaternion { w = 1 };
     }

@@ -33,7 +33,6 @@ namespace UnityEngine.Networking
         public int timeout { get; set; }
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         internal Task Completion => completion.Task;
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
@@ -100,7 +99,6 @@ namespace UnityEngine.Networking
             SendOrPostCallback publish = _ =>
             {
                 result = res;
-                responseCode = code;
                 error = err;
                 if (downloadHandler != null) downloadHandler.data = body;
                 operation.isDone = true;

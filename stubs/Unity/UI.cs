@@ -141,7 +141,7 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { PreferredSize }
 
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }

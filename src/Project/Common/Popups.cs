@@ -65,7 +65,6 @@ public static class PopupManager
 public class Envision_PopupController : MonoBehaviour
 {
     [SerializeField] private Text m_titleText;
-    [SerializeField] private Text m_subTitleText;
     [SerializeField] private Text m_messageText;
     [SerializeField] private Button m_okButton;
     [SerializeField] private Button m_cancelButton;
@@ -95,7 +94,6 @@ public class Envision_PopupController : MonoBehaviour
     public void DataRepair(string title, string subTitle, string message, Action onOk, Action onCancel, string okText = null, string cancelText = null)
     {
         SetText(m_titleText, title);
-        SetText(m_subTitleText, subTitle);
         SetText(m_messageText, message);
         SetText(m_okButton, okText);
         SetText(m_cancelButton, cancelText);

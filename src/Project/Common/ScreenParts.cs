@@ -16,12 +16,6 @@ namespace Project.Common
         };
         private static readonly Dictionary<string, GameObject> s_loaded = new Dictionary<string, GameObject>();
 
-        /// <summary>Registers how the named prefab is built (a hierarchy made an asset with EngineHost.MakeAsset).</summary>
-        public static void Register(string name, Func<GameObject> build)
-        {
-            s_builders[name] = build;
-        }
-
         /// <summary>Loads the prefab once and returns a new copy of it under the parent.</summary>
         public static GameObject GetPrefab(string name, Transform parent)
         {

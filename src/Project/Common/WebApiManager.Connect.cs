@@ -70,7 +70,6 @@ namespace Project.Common {
 
 		public class ApiConnection
 		{
-			public string url;
 			public int reqCnt;
 		}
 
@@ -122,7 +121,7 @@ namespace Project.Common {
 		/// </summary>
 		public IEnumerator Connect(string url, string json, bool isRetry, bool isSound, bool isSync, bool isOK, bool isNG, bool isError, bool isCheatWarning, Action<ApiResult, ApiConnection> onComplete, ErrorHandler errorHandler)
 		{
-			var connection = new ApiConnection { url = url, reqCnt = ++_reqCnt };
+			var connection = new ApiConnection { reqCnt = ++_reqCnt };
 			var result = new ApiResult();
 			Error error = null;
 			for (int i = 0; ; i++)
