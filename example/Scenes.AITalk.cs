@@ -1,6 +1,7 @@
 // The AI talk screen: its controller on the canvas with the Main object under it, the talk
 // layout prefab that the controller instantiates (texts and the button controller's buttons) and
-// the EventSystem that the controller turns off while the recogniser stops.
+// the EventSystem that the controller turns off while the recogniser stops; Home (quit) and Boot
+// (network errors), which lie outside these scripts, are empty.
 using Project.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -43,4 +44,8 @@ public static partial class Scenes
         Bind(buttons, "m_meterGage", Ui("MeterGage", bar).AddComponent<Image>());
         return EngineHost.MakeAsset(root);
     }
+
+    static void Home() { }
+
+    static void Boot() { }
 }

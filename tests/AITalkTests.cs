@@ -179,6 +179,19 @@ public class AITalkTests : EngineTest
     }
 
     [Fact]
+    public void QuittingFromTheMenuStopsTheMicAndGoesHome()
+    {
+        Open();
+        Commands.Click(Layout + "MenuButton");
+        Commands.Click(Layout + "MenuPanel/QuitButton");
+
+        Assert.True(EngineHost.RunUntil(() => Scene == "Home", 20), "Home was not loaded");
+        Assert.DoesNotContain("no scene Home", Logs);
+        Assert.False(MicOpen);
+        Assert.True(PlayData.Instance.isPageTopORG);
+    }
+
+    [Fact]
     public void AnInterruptedLessonResumesFromItsBackup()
     {
         var chat = Chat(Open());
