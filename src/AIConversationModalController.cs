@@ -485,6 +485,7 @@ public class AIConversationModalController : MonoBehaviour
                     if (ccl.characterId == PlayData.Instance.MyCharacterId)
                     {
                         SetCharacterIcon(ccl.characterId, ccl.characterNameJp);
+                        PlayData.Instance.m_playCharacterNameEn = ccl.characterNameEn;
 
                         // リストを追加する
                         PlayData.Instance.m_selectCharacterName.Add(ccl.characterNameEn);

@@ -130,10 +130,11 @@ public class AIConversationRreturnModalController : MonoBehaviour
     /// </summary>
     private IEnumerator OnClickOKButton()
     {
-        if (isPush == false)
+        if (isPush)
         {
-            isPush = true;
+            yield break;
         }
+        isPush = true;
         // 途中から戻るフラグ
         PlayData.Instance.IsAITalkIntermediateReturnStart = true;
 
@@ -153,9 +154,10 @@ public class AIConversationRreturnModalController : MonoBehaviour
                 materialUnitListResponse = res;
             }, (error) => { isError = true; });
 
-        // On error nothing is loaded and the user stays on this modal.
+        // On error nothing is loaded and the user stays on this modal, free to press OK again.
         if (isError)
         {
+            isPush = false;
             yield break;
         }
 
@@ -258,7 +260,8 @@ public class AIConversationRreturnModalController : MonoBehaviour
         // the character page left behind.
         List<OrganizationLessonListResponse.ContentCharacterList> charList = PlayData.Instance.ReadBackUpData(m_affiliationID, m_teachingMaterialsID, m_contentsID).charaInfoList;
 
-        if (charList != null)
+        // An m_playCharacterID that is not in the list leaves the character shown as it is.
+        if (charList != null && charList.Any(x => x.characterId == PlayData.Instance.m_playCharacterID))
         {
             SetCharacterIcon(PlayData.Instance.m_playCharacterID, charList.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameJp);
             PlayData.Instance.m_playCharacterNameEn = charList.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameEn;
@@ -280,6 +283,7 @@ public class AIConversationRreturnModalController : MonoBehaviour
                     if (character.characterId == PlayData.Instance.MyCharacterId)
                     {
                         SetCharacterIcon(character.characterId, character.characterNameJp);
+                        PlayData.Instance.m_playCharacterNameEn = character.characterNameEn;
 
                         PlayData.Instance.m_selectCharacterName.Add(character.characterNameEn);
                         PlayData.Instance.m_selectCharacterID.Add(character.characterId);

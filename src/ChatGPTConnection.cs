@@ -347,9 +347,9 @@ public class ChatGPTConnection : MonoBehaviour
             };
         }
 
-        // JsonUtility does not serialize Dictionary fields, so logit_bias may not appear in this
-        // body.
-        var bodyJson = JsonUtility.ToJson(completionRequest);
+        // JsonUtility does not serialize Dictionary fields, so the body is written by Json.NET,
+        // which sends logit_bias and leaves it out while it is null.
+        var bodyJson = JsonConvert.SerializeObject(completionRequest, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
 
         Debug.Log("自分: " + userMessage);
         Debug.Log("モデル:" + _model);
@@ -581,13 +581,18 @@ public class ChatGPTConnection : MonoBehaviour
                  SceneChanger.LoadScene(SceneChanger.Scene.StudyHome, SceneChanger.TransType.Loading);
              }, (WebApiManager.Error error) =>
              {
-                 return;
+                 // The ticket could not be returned: the app starts over, as after other network errors.
+                 PopupManager.ShowErrorPopup(WebApiManager.ERROR_UNKNOWN, () =>
+                 {
+                     PopupManager.ReleasePopup();
+                     SceneChanger.LoadScene(SceneChanger.Scene.Boot, SceneChanger.TransType.Base);
+                 });
              });
          }
         );
 
         // The endless wait keeps every caller suspended, so the conversation cannot continue after
-        // this popup. The cancel callback's scene change is what ends it.
+        // this popup. The cancel callbacks' scene changes are what end it.
         while (true)
         {
             await Task.Delay(100);
@@ -893,7 +898,7 @@ public class ChatGPTConnection : MonoBehaviour
 
                         if (!string.IsNullOrEmpty(val))
                         {
-                            if (_allFeedbackData.ContainsKey("CR_JP"))
+                            if (!_allFeedbackData.ContainsKey("CR_JP"))
                             {
                                 _allFeedbackData.Add("CR_JP", val);
                             }
@@ -912,7 +917,7 @@ public class ChatGPTConnection : MonoBehaviour
 
                         if (!string.IsNullOrEmpty(val)) 
                         {
-                            if (_allFeedbackData.ContainsKey("OE_JP"))
+                            if (!_allFeedbackData.ContainsKey("OE_JP"))
                             {
                                 _allFeedbackData.Add("OE_JP", val);
                             }
@@ -1060,7 +1065,7 @@ public class ChatGPTConnection : MonoBehaviour
             };
         }
 
-        var bodyJson = JsonUtility.ToJson(completionRequest);
+        var bodyJson = JsonConvert.SerializeObject(completionRequest, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
 
         var talkFeedbackAPI = PlayData.Instance.GetTalkFeedbackApiNameLLM();
         // A configured talk-feedback endpoint always overrides the URL passed in.
@@ -1175,9 +1180,9 @@ public class ChatGPTConnection : MonoBehaviour
             catch
             {
                 // This fallback runs when the content is not a flat JSON object of strings. It
-                // strips every brace, splits on `,"`, and splits each piece on `:`, keeping parts
-                // 0 and 1 with quotes removed. For example, `{"SG":"Good","SC":"3"}` becomes the
-                // pieces `"SG":"Good` and `SC":"3"`, which give SG=Good and SC=3.
+                // strips every brace, splits on `,"`, and splits each piece at its first `:` into
+                // key and value, with quotes removed. For example, `{"SG":"Good","SC":"3"}`
+                // becomes the pieces `"SG":"Good` and `SC":"3"`, which give SG=Good and SC=3.
                 string[] removeStrings = { "{", "}" };
                 foreach (var removeString in removeStrings)
                 {
@@ -1187,7 +1192,7 @@ public class ChatGPTConnection : MonoBehaviour
                 // ","の後にダブルコーテーションで区切る
                 string[] strDataArray = strDataObject.Split(",\"");
 
-                dic = strDataArray.ToDictionary(x => x.Split(":")[0].Replace("\"", "").Trim(), y => y.Split(":")[1].Replace("\"", "").Trim());
+                dic = strDataArray.ToDictionary(x => x.Split(":")[0].Replace("\"", "").Trim(), y => y.Split(":", 2)[1].Replace("\"", "").Trim());
 
                 return dic;
             }
@@ -1195,7 +1200,7 @@ public class ChatGPTConnection : MonoBehaviour
         }
         catch (Exception ex)
         {
-            throw new NullReferenceException("必要なデータが欠損しています");
+            throw new KeyNotFoundException("必要なデータが欠損しています");
         }
 
     }
@@ -1258,9 +1263,9 @@ public class ChatGPTConnection : MonoBehaviour
                 var targeetStr = arr[i].ToLower();
 
                 //末尾のカンマとピリオドを除去
-                if (Regex.IsMatch(targeetStr, @",|\.|\?"))
+                if (Regex.IsMatch(targeetStr, @"[,.?!]+$"))
                 {
-                    targeetStr = targeetStr.Substring(0, targeetStr.Length - 1);
+                    targeetStr = Regex.Replace(targeetStr, @"[,.?!]+$", "");
                 }
 
                 bool isNG = Regex.IsMatch(targeetStr, "^(" + pattern + ")$");
@@ -1285,7 +1290,7 @@ public class ChatGPTConnection : MonoBehaviour
         }
 
         // This is true when at least one hiragana, katakana or CJK ideograph character appears.
-        string pattern = @"[\p{IsHiragana}|\p{IsKatakana}|\p{IsCJKUnifiedIdeographs}]";
+        string pattern = @"[\p{IsHiragana}\p{IsKatakana}\p{IsCJKUnifiedIdeographs}]";
 
         return Regex.IsMatch(message, pattern);
     }

@@ -103,8 +103,8 @@ public class VocabularyPortalmodalController : Envision_PopupController
         }
         else
         {
-            // CancelAction returns at once because isPush is already true here, so a failed start
-            // does not leave this modal.
+            // A failed start leaves this modal as Cancel does, so the flag is cleared first.
+            isPush = false;
             CancelAction();
         }
     }

@@ -150,19 +150,29 @@ public class AITalkTests : EngineTest
         Assert.Equal(new Dictionary<int, int> { [30] = -100, [4673] = 5 }, chat.logitBias);
 
         // The reply to a question keeps its answer up to the last '.' or '!', and drops its question.
+        // From the second prompt on, the tutor, feedback and translation requests send the bias.
+        int sent = StandInServers.Ai.Chats.Count;
         Turn(last);
         Assert.Equal(closing, Log.Last().EnglishText);
         Assert.Equal("ResultORG", Scene);
+        var chats = StandInServers.Ai.Chats.Skip(sent).ToList();
+        Assert.Contains(chats, c => ((string)c["messages"][0]["content"]).Contains("Q: Who are you going with?"));
+        Assert.All(chats, c => Assert.Equal((-100, 5), ((int)c["logit_bias"]["30"], (int)c["logit_bias"]["4673"])));
     }
 
-    [Fact]
-    public void FeedbackMissingAKeyIsAskedForOnceMoreThenTheTicketIsGivenBack()
+    /// <summary>Without "FB" the feedback lacks a key; without "SG" the stand-in answers as the tutor,
+    /// in plain text that is no key/value object. When the game server cannot be reached, the
+    /// ticket stays spent and the app starts over.</summary>
+    [Theory]
+    [InlineData("\\\"FB\\\": one short sentence of feedback, ", true)]
+    [InlineData("\\\"SG\\\": grammar score 0-5, ", false)]
+    public void FeedbackThatCannotBeReadIsAskedForOnceMoreThenTheTicketIsReturnedOrTheAppStartsOver(string dropped, bool reachable)
     {
         string file = Path.Combine(EngineHost.AssetFolder, "StreamingAssets/AssetBundles/org_10_101/feedback_prompt.json");
         string prompt = File.ReadAllText(file);
         try
         {
-            File.WriteAllText(file, prompt.Replace("\\\"FB\\\": one short sentence of feedback, ", ""));
+            File.WriteAllText(file, prompt.Replace(dropped, ""));
             Open();
             Assert.True(JuliusManager.Speak(Park));
             Assert.True(EngineHost.RunUntil(PopupManager.IsExistPopUp, 60));
@@ -174,8 +184,18 @@ public class AITalkTests : EngineTest
         Assert.Equal(2, Logs.Count(l => l.StartsWith("摘出確認")));
         Assert.Contains("チケットをお返しいたします", GameObject.Find("uGuiCanvas/Envision_ErrorPopup(Clone)/Window/Message").GetComponent<Text>().text);
 
+        if (!reachable) EngineHost.HostMap = new Dictionary<string, string>();
         Commands.Click("uGuiCanvas/Envision_ErrorPopup(Clone)/Window/OkButton");
-        Assert.True(EngineHost.RunUntil(() => PlayData.Instance.remainingTicket == 20, 20), "the ticket did not come back");
+        if (reachable)
+        {
+            Assert.True(EngineHost.RunUntil(() => PlayData.Instance.remainingTicket == 20, 20), "the ticket did not come back");
+            return;
+        }
+        Assert.True(EngineHost.RunUntil(PopupManager.IsExistPopUp, 20), "no error was shown");
+        EngineHost.RunFor(0.1f);
+        Commands.Click("uGuiCanvas/Envision_ErrorPopup(Clone)/Window/OkButton");
+        Assert.True(EngineHost.RunUntil(() => Scene == "Boot", 5), "Boot was not loaded");
+        Assert.Equal(19, PlayData.Instance.remainingTicket);
     }
 
     [Fact]

@@ -107,6 +107,21 @@ public class ModalTests : EngineTest
     }
 
     [Fact]
+    public void TheLearnersPreviousCharacterIsShownAndTalksWithoutOpeningTheCharacterPage()
+    {
+        Login();
+        Cheat("ticket 20");
+        Choose(101);
+        pd.MyCharacterId = 5;
+        LoadScene("PortalModal");
+        Assert.Equal("ダニエル", Text(Ai + "CharacterName"));
+
+        Commands.Click(Ai + "OkButton");
+        WaitFor("EnvisionAITalk");
+        Assert.Equal("Daniel", pd.ReadBackUpData(1, 10, 101).CharaName);
+    }
+
+    [Fact]
     public void ThisLessonsBackupIsResumedWithItsCharacterAndNoTicket()
     {
         Login();
@@ -153,9 +168,9 @@ public class ModalTests : EngineTest
     }
 
     [Theory]
-    [InlineData(ContentCase.AITALK, "StudyHome")]
-    [InlineData(ContentCase.LIGHTNING, "PortalModal")]
-    public void AFailedLessonStartSavesNothingAndLeavesForStudyHomeOrStays(ContentCase contentCase, string scene)
+    [InlineData(ContentCase.AITALK)]
+    [InlineData(ContentCase.LIGHTNING)]
+    public void AFailedLessonStartSavesNothingAndLeavesForStudyHome(ContentCase contentCase)
     {
         Login();
         Cheat("ticket 0");
@@ -171,7 +186,7 @@ public class ModalTests : EngineTest
             EngineHost.RunFor(0.1f);
             Commands.Click("uGuiCanvas/Envision_ErrorPopup(Clone)/Window/OkButton");
             EngineHost.RunFor(1);
-            Assert.Equal(scene, SceneManager.GetActiveScene().name);
+            Assert.Equal("StudyHome", SceneManager.GetActiveScene().name);
             Assert.False(pd.IsSilentModeHeadsUpHidden);
             Assert.Empty(pd.GetBackUpDataFils());
         }
@@ -199,6 +214,23 @@ public class ModalTests : EngineTest
         Assert.Equal((1, 10, 1002), (pd.isAffiliationID, pd.isTeachingMaterialsID, pd.unitID));
         Assert.True(pd.IsAITalkIntermediateReturnStart);
         Assert.True(pd.IsSilentModeHeadsUpHidden);
+    }
+
+    [Fact]
+    public void ReturnModalComesBackFromTheMicPageWhenItsCharacterIsNotInTheList()
+    {
+        Login();
+        Choose(101);
+        BackUp(101, "Nobody");
+        LoadScene("AIConversationReturnModal");
+        Commands.Click(Back + "MicButton");
+        Assert.True(EngineHost.RunUntil(() => Find("uGuiCanvas/MicSetting") != null, 5));
+        EngineHost.RunFor(0.5f);
+        Commands.Click("uGuiCanvas/MicSetting/BackButton");
+        Assert.True(EngineHost.RunUntil(() => Find("uGuiCanvas/MicSetting") == null, 5));
+        EngineHost.RunFor(0.5f);
+        Assert.DoesNotContain(Logs, l => l.StartsWith("NullReferenceException"));
+        Assert.NotNull(Find(Back + "OkButton"));
     }
 
     [Theory]

@@ -153,6 +153,13 @@ public class PlayDataTests : EngineTest
         Assert.Empty(pd.GetBackUpDataFils());
         pd.UserCode = "U1";
 
+        // The character is renamed in the file of the IDs given, and only where one is saved.
+        pd.SetPlayGameInfo(new SmallItem { id = 46 });
+        pd.WriteBackUpCharaData(3, 12, 45, "Ken");
+        pd.WriteBackUpCharaData(3, 12, 47, "Ken");
+        Assert.Equal(("Ken", "uuid-1"), (pd.ReadBackUpData(3, 12, 45).CharaName, pd.ReadBackUpData(3, 12, 45).uuid));
+        Assert.Single(pd.GetBackUpDataFils());
+
         // A file marked as failed to delete reads as absent.
         PlayerPrefs.SetString("Omotenashi2_InterruptionData", "3_12_45");
         Assert.False(pd.IsReadBackUpData(3, 12, 45));
@@ -164,6 +171,14 @@ public class PlayDataTests : EngineTest
         Assert.Empty(pd.GetBackUpDataFils());
         Assert.Null(pd.ReadBackUpData(3, 12, 45));
         Assert.False(pd.IsShowNotification);
+    }
+
+    [Fact]
+    public void TheVoiceCacheSizeReadsInBytesAndInMegabytesAlike()
+    {
+        Assert.Equal(50, pd.VoiceMaxCacheSizeMB);
+        Assert.Equal(51200, pd.VoiceMaxCacheSize);
+        Assert.Equal(50, pd.VoiceMaxCacheSizeMB);
     }
 
     [Fact]

@@ -32,13 +32,21 @@ namespace StandIn
 
         readonly GameServer game;
 
+        /// <summary>The body of each chat completion request received, in order.</summary>
+        public readonly List<JObject> Chats = new List<JObject>();
+
         public AiServer(GameServer game) { this.game = game; }
 
         protected override Response Handle(Request request)
         {
             string key = request.Headers["api-key"] ?? request.Headers["Ocp-Apim-Subscription-Key"] ?? Regex.Replace(request.Headers["Authorization"] ?? "", "^Bearer ", "");
             if (!game.IsIssuedKey(key)) return Error(401, "401", "Access denied due to invalid subscription key.");
-            if (request.Path.EndsWith("/chat/completions")) return Chat(JObject.Parse(request.Text));
+            if (request.Path.EndsWith("/chat/completions"))
+            {
+                JObject body = JObject.Parse(request.Text);
+                lock (Chats) Chats.Add(body);
+                return Chat(body);
+            }
             if (request.Path.EndsWith("/audio/transcriptions")) return Transcribe(request.Body);
             if (request.Path == "/cognitiveservices/v1") return Speak(request.Text);
             return Error(404, "404", "Resource not found.");

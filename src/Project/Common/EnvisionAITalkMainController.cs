@@ -449,14 +449,14 @@ namespace Project.Common
 		    isEndCheck = data.isEndCheck;
 
 		    // Rebuilds the running totals from the saved log. Player lines add one speech and
-		    // their saved scores. AI lines are renamed to the character chosen now, so the log
-		    // shows the current tutor.
+		    // their saved scores, each counted up to 5 as in a live turn. AI lines are renamed to
+		    // the character chosen now, so the log shows the current tutor.
 		    foreach(ScenarioData.ScenarioDetails talk in m_talkLogList)
 		    {
 			if("Player".Equals(talk.Name)) {
 			    PlayData.Instance.AITalk_SpeechCount++;
-			    PlayData.Instance.AITalk_SG_Score += talk.grammarScore;
-			    PlayData.Instance.AITalk_SC_Score += talk.contentScore;
+			    PlayData.Instance.AITalk_SG_Score += (talk.grammarScore > 5 ? 5 : talk.grammarScore);
+			    PlayData.Instance.AITalk_SC_Score += (talk.contentScore > 5 ? 5 : talk.contentScore);
 			}else if(!"Feedback".Equals(talk.Name)){
 			    talk.Name = SetPlayCharName(PlayData.Instance.m_playCharacterID);
 			}

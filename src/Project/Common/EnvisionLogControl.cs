@@ -886,6 +886,7 @@ namespace Project.Common
         /// </summary>
         IEnumerator StartLoadRecordingFile()
         {
+            if (m_recordingAudioClip != null) Destroy(m_recordingAudioClip);
             m_recordingAudioClip = null;
 
             string recordingFile = JuliusManager.Instance.GetResult().GetRecordingFilePath();

@@ -1315,9 +1315,8 @@ namespace Project.Common
                 int size = PlayerPrefs.GetInt("Omotenashi2_VoiceMaxCache", voiceMaxCacheSize);
                 // The same key holds the size in the units used by VoiceMaxCacheSize. This view
                 // divides by 1024 with truncation, so 51200 reads as 50, and 1500 reads as 1.
-                // Reading it also overwrites the cached field with the divided value.
-                voiceMaxCacheSize = size / 1024;
-                return voiceMaxCacheSize;
+                voiceMaxCacheSize = size;
+                return voiceMaxCacheSize / 1024;
             }
             set
             {
@@ -4387,15 +4386,16 @@ namespace Project.Common
         /// </summary>
         public void WriteBackUpCharaData(int affiliationID, int teachingMaterialsID, int contentID, string charaName)
         {
-            // The saved data is read using the arguments, but written to the file for the current
-            // IDs. If nothing is read, backUpData is null and the copy below throws.
+            // The saved data is read and written back using the arguments. Without readable saved
+            // data there is nothing to rename.
             AIRetryData backUpData = ReadBackUpData(affiliationID, teachingMaterialsID, contentID);
+            if (backUpData == null) return;
             string directory = GetBackUpDataDirectory();
             if (!Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
-            using (StreamWriter writer = new StreamWriter(directory + "/" + GetAITalkFileName(isAffiliationID, isTeachingMaterialsID, this.PlayGameInfo.smallItem.id), false))
+            using (StreamWriter writer = new StreamWriter(directory + "/" + GetAITalkFileName(affiliationID, teachingMaterialsID, contentID), false))
             {
                 AIRetryData data = new AIRetryData();
                 data.MessageList = backUpData.MessageList;

@@ -293,7 +293,7 @@ namespace Project.Common {
 						}
 						j++;
 						//会話履歴のリスト数まで は見られるようにカウントしておく。多くても30個くらい
-						if (j >= talkHistoryList.Count)
+						if (j > talkHistoryList.Count)
 						{
 							Debug.Log("ループの最大数に達したのでループを終了します");
 							//念のためこちらでもループの抜けを画策しておく。
