@@ -254,7 +254,6 @@ namespace Project.Common
 		private LanguageType language = LanguageType.Japanese;
 		public LanguageType Language {
 			get {
-				var tmp = language;
 				// The getter ignores the cached field and always reads PlayerPrefs. 1 is the
 				// default stored value when nothing was saved. The volume, pitch and voice option
 				// getters follow the same pattern: the field is only written, never read back.
@@ -351,7 +350,6 @@ namespace Project.Common
 		private float volumeVoice;
 		public float VolumeVoice {
 			get {
-				var tmp = volumeVoice;
 				return PlayerPrefs.GetFloat ("Omotenashi2_VolumeVoice", 0.5f);
 			}
 			set {
@@ -363,7 +361,6 @@ namespace Project.Common
 		private float volumeBGM;
 		public float VolumeBGM {
 			get {
-				var tmp = volumeBGM;
 				return PlayerPrefs.GetFloat ("Omotenashi2_VolumeBGM", 0.5f);
 			}
 			set {
@@ -375,7 +372,6 @@ namespace Project.Common
 		private float volumeSE;
 		public float VolumeSE {
 			get {
-				var tmp = volumeSE;
 				return PlayerPrefs.GetFloat ("Omotenashi2_VolumeSE", 0.5f);
 			}
 			set {
@@ -454,7 +450,6 @@ namespace Project.Common
 		private float voicePitch;
 		public float VoicePitch {
 			get {
-				var tmp = voicePitch;
 				return PlayerPrefs.GetFloat ("Omotenashi2_VoicePitch", 0.9f);
 			}
 			set {
@@ -477,7 +472,6 @@ namespace Project.Common
 			get {
 				// This property shares the voiceType field with OptionVoiceType, but reads and
 				// writes its own PlayerPrefs key, so the two stored values stay separate.
-				var tmp = voiceType;
 				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceLevel", MIC_RECOGNITION_LV_DEFAULT);
 			}
 			set {
@@ -490,24 +484,24 @@ namespace Project.Common
         {
             get
             {
-                bool pram = false;
+                bool defaultValue = false;
                 // Sending voice data defaults to on only for production connections. A stored
                 // value overrides the default in any environment.
                 switch (isConnectionType)
                 {
                     case WebApiManager.ConnectionType.Development:
-                        pram = false;
+                        defaultValue = false;
                         break;
                     case WebApiManager.ConnectionType.Staging:
                     case WebApiManager.ConnectionType.StagingOld:
-                        pram = false;
+                        defaultValue = false;
                         break;
                     case WebApiManager.ConnectionType.Production:
                     case WebApiManager.ConnectionType.ProductionOld:
-                        pram = true;
+                        defaultValue = true;
                         break;
                 }
-                return GetBooleanValue("Omotenashi2_isVoiceDataSend", pram);
+                return GetBooleanValue("Omotenashi2_isVoiceDataSend", defaultValue);
             }
             set
             {
@@ -518,7 +512,6 @@ namespace Project.Common
         private int voiceType = 0;
 		public int OptionVoiceType {
 			get {
-				var tmp = voiceType;
 				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceType", 0);
 			}
 			set {
@@ -531,7 +524,6 @@ namespace Project.Common
 		public int OptionVoiceTypeEnvision
 		{
 			get {
-				var tmp = voiceTypeEnvision;
 				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceTypeEnvision", 0);
 			}
 			set {
@@ -543,7 +535,6 @@ namespace Project.Common
 		private int voiceSpeed = 0;
 		public int OptionVoiceSpeed {
 			get {
-				var tmp = voiceSpeed;
 				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceSpeed", 0);
 			}
 			set {
@@ -556,7 +547,6 @@ namespace Project.Common
 		public int OptionVoiceSpeedEnvision 
 		{
 			get {
-				var tmp = voiceSpeedEnvision;
 				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceSpeedEnvision", 0);
 			}
 			set {
@@ -719,14 +709,14 @@ namespace Project.Common
         /// </summary>
  		private bool helpRedisplay; 
 
-		public bool GetHelpRedisplay (int name) {
+		public bool GetHelpRedisplay (int helpNumber) {
             bool status = helpRedisplay;
 
             // Organization users always get true. Others read a per-help flag whose key uses a
             // two-digit number, so help 3 uses "Omotenashi2_help_img03".
             if (!Instance.isOrganization)
             {
-                status = GetBooleanValue("Omotenashi2_help_img" + name.ToString("D2"), false);
+                status = GetBooleanValue("Omotenashi2_help_img" + helpNumber.ToString("D2"), false);
             }
             else
             {
@@ -738,8 +728,8 @@ namespace Project.Common
 		/// <summary>
 		/// ヘルプ一覧の保存
         /// </summary>
-		public void SetHelpRedisplay (int name,bool data) {
-			SetBooleanValue ("Omotenashi2_help_img" + name.ToString("D2"), data);
+		public void SetHelpRedisplay (int helpNumber,bool data) {
+			SetBooleanValue ("Omotenashi2_help_img" + helpNumber.ToString("D2"), data);
 
 		}
         public string GetKeyData()
@@ -892,36 +882,36 @@ namespace Project.Common
 		/// <summary>
 		/// ログインアカウントタイプの取得
         /// </summary>
-        private string isLoginAccountType = "";
+        private string loginAccountType = "";
         public string IsLoginAccountType
         {
             get
             {
                 string saveKey = GetKeyData() + SAVE_KEY_IS_LOGIN_ACOUNT_TYPE;
-                isLoginAccountType = PlayerPrefs.GetString(saveKey, "");
-                if (string.IsNullOrEmpty(isLoginAccountType))
+                loginAccountType = PlayerPrefs.GetString(saveKey, "");
+                if (string.IsNullOrEmpty(loginAccountType))
                 {
                     if (Platform.HasPreference(saveKey))
                     {
-                        isLoginAccountType = Platform.LoadPreference(saveKey);
-                        PlayerPrefs.SetString(saveKey, isLoginAccountType);
+                        loginAccountType = Platform.LoadPreference(saveKey);
+                        PlayerPrefs.SetString(saveKey, loginAccountType);
                     }
                     else
                     {
                         // When neither store has a value, "None" is written to PlayerPrefs so
                         // later reads find it there.
                         PlayerPrefs.SetString(saveKey, LoginAccountType.None.ToString());
-                        isLoginAccountType = LoginAccountType.None.ToString();
+                        loginAccountType = LoginAccountType.None.ToString();
                     }
                 }
-                return isLoginAccountType;
+                return loginAccountType;
             }
             set
             {
                 string saveKey = GetKeyData() + SAVE_KEY_IS_LOGIN_ACOUNT_TYPE;
                 Platform.SavePreference(saveKey, value);
                 PlayerPrefs.SetString(saveKey, value);
-                isLoginAccountType = value;
+                loginAccountType = value;
             }
         }
         public bool IsLoginIrregular = false;
@@ -934,7 +924,7 @@ namespace Project.Common
                 string saveKey = GetKeyData() + SAVE_KEY_IS_LOGIN_ID_PW;
                 // Unlike the other login values, this is read only from PlayerPrefs. The platform
                 // copy written by the setter, as "True" or "False", is not read back here.
-                isLoginID_PW = (PlayerPrefs.GetInt(saveKey, 0) == 0) ? false : true;
+                isLoginID_PW = PlayerPrefs.GetInt(saveKey, 0) != 0;
                 return isLoginID_PW;
             }
             set
@@ -2085,8 +2075,7 @@ namespace Project.Common
         {
             if (isDebugBuild)
             {
-                // Pressing the button clears earlier scores, then creates a new hidden log panel
-                // each time the method is called.
+                // Each call clears earlier scores and creates a new hidden log panel.
                 DebugFeedBackLogList.Clear();
                 var button = InterfaceButton.Make("niceTryButton", InterfaceRectTransformType.UpperLeft, position, new Vector2(100, 80), "評価：" + (isDebugFeedBackLog ? ":ON" : ":OFF"));
                 button.SetParent(GameObject.Find("uGuiCanvas/Main/LetterBox").transform, false); //①生成したオブジェクトの親を決定
@@ -3001,20 +2990,20 @@ namespace Project.Common
             {
                 Debug.Log("Pronunciation:" + Pronunciation.ToString() + " Impression:" + Impression.ToString() + " Fluency:" + Fluency.ToString());
                 int GPronunciation, GImpression, GFluency;
-                GPronunciation = (int)Mathf.FloorToInt (Pronunciation * 100);
-                if (GPronunciation > 100)
+                GPronunciation = Mathf.FloorToInt (Pronunciation * POINT_COUNT_RATE);
+                if (GPronunciation > POINT_COUNT_MAX)
                 {
-                    GPronunciation = 100;
+                    GPronunciation = POINT_COUNT_MAX;
                 }
-                GImpression = (int)Mathf.FloorToInt(Impression * 100);
-                if (GImpression > 100)
+                GImpression = Mathf.FloorToInt(Impression * POINT_COUNT_RATE);
+                if (GImpression > POINT_COUNT_MAX)
                 {
-                    GImpression = 100;
+                    GImpression = POINT_COUNT_MAX;
                 }
-                GFluency = (int)Mathf.FloorToInt(Fluency * 100);
-                if (GFluency > 100)
+                GFluency = Mathf.FloorToInt(Fluency * POINT_COUNT_RATE);
+                if (GFluency > POINT_COUNT_MAX)
                 {
-                    GFluency = 100;
+                    GFluency = POINT_COUNT_MAX;
                 }
                 // Each part is floored to a whole percent and capped at 100 before the integer
                 // mean is taken. For example, 0.95, 0.72 and 0.88 become 95, 72 and 88, and the
@@ -3053,42 +3042,42 @@ namespace Project.Common
             Fluency = fluency;
             Debug.Log("Julius 値: " + pronunciation.ToString() + ", " + impression.ToString() + ", " + fluency.ToString() + ", " + score.ToString());
             //今回の発音を取得する
-            int nowPronunciation = ((int)Mathf.FloorToInt(pronunciation * 100));
+            int nowPronunciation = Mathf.FloorToInt(pronunciation * POINT_COUNT_RATE);
             Debug.Log("計算,発音:" + nowPronunciation.ToString());
-            if (nowPronunciation > 100)
+            if (nowPronunciation > POINT_COUNT_MAX)
             {
-                nowPronunciation = 100;
+                nowPronunciation = POINT_COUNT_MAX;
             }
-            else if (nowPronunciation  < 1)
+            else if (nowPronunciation  < POINT_COUNT_MIN)
             {
-                nowPronunciation = 1;
+                nowPronunciation = POINT_COUNT_MIN;
             }
 
             Debug.Log("今回の発音:"+nowPronunciation.ToString());
 
             //今回の印象を取得する
-            int nowImpression = ((int)Mathf.FloorToInt(impression * 100));
+            int nowImpression = Mathf.FloorToInt(impression * POINT_COUNT_RATE);
             Debug.Log("計算,印象:" + nowImpression.ToString());
-            if (nowImpression > 100)
+            if (nowImpression > POINT_COUNT_MAX)
             {
-                nowImpression = 100;
+                nowImpression = POINT_COUNT_MAX;
             }
-            else if (nowImpression < 1)
+            else if (nowImpression < POINT_COUNT_MIN)
             {
-                nowImpression = 1;
+                nowImpression = POINT_COUNT_MIN;
             }
             Debug.Log ("今回の印象:"+nowImpression.ToString());
 
             //今回の流暢を取得する
-            int nowFluency = ((int)Mathf.FloorToInt(fluency * 100));
+            int nowFluency = Mathf.FloorToInt(fluency * POINT_COUNT_RATE);
             Debug.Log("計算,流暢:" + nowFluency.ToString());
-            if (nowFluency > 100)
+            if (nowFluency > POINT_COUNT_MAX)
             {
-                nowFluency = 100;
+                nowFluency = POINT_COUNT_MAX;
             }
-            else if (nowFluency < 1)
+            else if (nowFluency < POINT_COUNT_MIN)
             {
-                nowFluency = 1;
+                nowFluency = POINT_COUNT_MIN;
             }
             Debug.Log ("今回の流暢:"+nowFluency.ToString());
 
@@ -3133,17 +3122,17 @@ namespace Project.Common
 
         public bool AddPhonemeCheck()
         {
-            bool flag = false;
+            bool allowed = false;
             if (isVoiceDataSend)
             {
                 Debug.Log("音声データの送信を許可する");
-                flag = true;
+                allowed = true;
             }
             else
             {
                 Debug.Log("音声データの送信を許可しない");
             }
-            return flag;
+            return allowed;
         }
 
         public void AddPhonemeInfo(PhonemeInfo phonemeData)
@@ -3168,12 +3157,12 @@ namespace Project.Common
             m_gameResult.errorList.Add(failData);
         }
 
-        public void AddORGQuestionInfo(int flag, string question, string correct, string answer, string julius, int part)
+        public void AddORGQuestionInfo(int correctIncorrectFlag, string question, string correct, string answer, string julius, int part)
         {
             
 
             OrgPlayRecord2 orgPlayRecord = new OrgPlayRecord2();
-            orgPlayRecord.correctIncorrectFlag   = flag;
+            orgPlayRecord.correctIncorrectFlag   = correctIncorrectFlag;
             orgPlayRecord.questionText           = question;
             orgPlayRecord.correctText            = correct;
             orgPlayRecord.answerText             = answer;
@@ -3192,11 +3181,11 @@ namespace Project.Common
             m_gameResult.OrgAnswerLists.Add(OrgAnswers);
         }
 
-        public void AddORGameInfo2(int id , int flag, int time, string question, string correct, string answer)
+        public void AddORGameInfo2(int id , int correctIncorrectFlag, int time, string question, string correct, string answer)
         {
             OrgPlayRecord orgPlayRecord = new OrgPlayRecord();
              orgPlayRecord.utteranceID = id;
-             orgPlayRecord.correctIncorrectFlag = flag;
+             orgPlayRecord.correctIncorrectFlag = correctIncorrectFlag;
              orgPlayRecord.answerTime = time;
              orgPlayRecord.questionText = question;
              orgPlayRecord.correctText = correct;
@@ -3213,8 +3202,8 @@ namespace Project.Common
             m_gameResult.OrgAnswerLists.Add(SayItPlayRecords);
         }
 
-        public void AddMinigameTotalTime(int inData){
-            m_gameResult.minigameTotalItme = inData;
+        public void AddMinigameTotalTime(int totalTime){
+            m_gameResult.minigameTotalItme = totalTime;
         }
 
 
@@ -3223,8 +3212,8 @@ namespace Project.Common
 			get
 			{
 				// Current experience values are copied into PlayGameInfo before the request is
-				// built. Every end-request getter has this side effect, so reading the property is
-				// not free of state changes.
+				// built. The other end-request getters do the same, except ORG and guild quest, so
+				// reading the property is not free of state changes.
 				this.PlayGameInfo.bkNowExp = isExp;
 				this.PlayGameInfo.bkExpMax = isExpMax;
 				QuestEndRequest questEndRequest = new QuestEndRequest();
@@ -3290,7 +3279,7 @@ namespace Project.Common
 		{
 			// Range(1, 3) with int arguments returns 1 or 2, so this is an even chance of perfect
 			// scores.
-			bool perfect = UnityEngine.Random.Range(1, 3) % 2 == 0 ? true : false;
+			bool perfect = UnityEngine.Random.Range(1, 3) % 2 == 0;
             dummyRequest.skipPart = 0;
             if (perfect)
             {
@@ -3517,10 +3506,10 @@ namespace Project.Common
                 // ロールプレイID
                 rolePlayEndRequest.rolePlayId = this.PlayGameInfo.smallItem.id;
 
-                // A speaking check always reports lpt 1, ignoring the chosen LPT mode.
+                // A speaking check always reports LPT.Learn, ignoring the chosen LPT mode.
                 if (SelectedRolePlayType == RolePlayType.SpeakingCheck)
                 {
-                    rolePlayEndRequest.lpt = 1;
+                    rolePlayEndRequest.lpt = (int)LPT.Learn;
                 }else{
                     rolePlayEndRequest.lpt = (int)this.PlayGameInfo.lptMode;
                 }
@@ -3632,8 +3621,8 @@ namespace Project.Common
                 }
 
                 Debug.Log("レッスンモード: " + this.PlayGameInfo.isOrgCase);
-				// Only SIMULATION, ROLEPLAYING and INTERVIEW keep the averaged talkScore. Every
-				// other listed content case forces it to -1, even if multi-choice points occurred.
+				// SIMULATION, ROLEPLAYING, INTERVIEW and the unlisted cases keep the averaged talkScore.
+				// Every other listed content case forces it to -1, even if multi-choice points occurred.
 				switch (this.PlayGameInfo.isOrgCase) {
 					//クイズはすべて-1に
 					case WebApiManager.OrganizationLessonListResponse.ContentCase.INTRODUCTION:
@@ -3674,24 +3663,24 @@ namespace Project.Common
 					Debug.Log("発話トレーニングのため正解数表示なし");
 				} else {
 					//答えの数
-					int answerFlagOrange = 0;
-					int answerFlagRed    = 0;
+					int correctCount = 0;
+					int incorrectCount    = 0;
 					//どっちのフラグがあるか確認
 					for (int i=0; i<GameResult.answerList.Count; i++){
 						//0が来たら不正解
 						if (GameResult.answerList [i] [0] == 0 ) {
-							answerFlagRed ++;
+							incorrectCount ++;
 						//１が来たら正解
 						}else{
-							answerFlagOrange++;
+							correctCount++;
 						}
 					}
-					Debug.Log("正解数: " + answerFlagOrange.ToString() + ", 不正解数: " + answerFlagRed.ToString());
+					Debug.Log("正解数: " + correctCount.ToString() + ", 不正解数: " + incorrectCount.ToString());
 					//正解、不正解数が存在しているか
 					if (GameResult.answerList.Count != 0) {
 						//各二つずつ追加
-						orgEndRequest.answerCnts.Add( answerFlagOrange );
-						orgEndRequest.answerCnts.Add( answerFlagRed );
+						orgEndRequest.answerCnts.Add( correctCount );
+						orgEndRequest.answerCnts.Add( incorrectCount );
 					}
 				}
 
