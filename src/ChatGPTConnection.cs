@@ -205,11 +205,11 @@ public class ChatGPTConnection : MonoBehaviour
         // The AES key and IV strings are used as raw UTF-8 bytes, so their lengths must fit the
         // cipher.
         AESKey aes_key = JsonUtility.FromJson<AESKey>(DataManager.Instance.GetChatGPTAESKey().ToString());
-        TextAsset tx_response_text = DataManager.Instance.GeAzureContentsFilter();
+        TextAsset contentsFilterText = DataManager.Instance.GeAzureContentsFilter();
 
-        if (tx_response_text != null)
+        if (contentsFilterText != null)
         {
-            _contentsFilterMessage = JsonConvert.DeserializeObject<ContentsFilterMessage>(tx_response_text.ToString());
+            _contentsFilterMessage = JsonConvert.DeserializeObject<ContentsFilterMessage>(contentsFilterText.ToString());
         }
 
         var aeskey = aes_key.key;
@@ -248,29 +248,29 @@ public class ChatGPTConnection : MonoBehaviour
 
         // Feedback headers are built only when either feedback prompt is given. Otherwise they
         // stay empty and feedback calls send no authorization.
-        bool flag = false;
+        bool hasFeedbackPrompt = false;
         if (feedback_prompt != null)
         {
             _feedbackSystemPrompt = feedback_prompt.system_prompt;
             _feedbackUserPrompt = feedback_prompt.user_prompt;
             _promptTemperature = feedback_prompt.temperature;
-            flag = true;
+            hasFeedbackPrompt = true;
         }
 
         if (feedback_prompt_jp != null)
         {
             _feedbackUserPromptJP = feedback_prompt_jp.user_prompt;
             _promptJPTemperature = feedback_prompt_jp.temperature;
-            flag = true;
+            hasFeedbackPrompt = true;
         }
 
-        if (flag) 
+        if (hasFeedbackPrompt) 
         {
             string feedback_response = GetFeedBackResponse();
-            AESKey aesKey = JsonUtility.FromJson<AESKey>(DataManager.Instance.GetTalkFeedbackAESKey().ToString());
+            AESKey feedbackAesKey = JsonUtility.FromJson<AESKey>(DataManager.Instance.GetTalkFeedbackAESKey().ToString());
 
-            aeskey = aesKey.key;
-            aesIv = aesKey.iv;
+            aeskey = feedbackAesKey.key;
+            aesIv = feedbackAesKey.iv;
 
             key = System.Text.Encoding.UTF8.GetBytes(aeskey);
             iv = System.Text.Encoding.UTF8.GetBytes(aesIv);
@@ -490,7 +490,7 @@ public class ChatGPTConnection : MonoBehaviour
             Debug.Log("ChatGPT: " + errorMessage[random]);
 
             
-            isChangePrompt(errorMessage[random]);
+            changePromptIfLastQuestion(errorMessage[random]);
             bool isCheck = isCheckFinish(errorMessage[random]);
             string resText = getResponseText(isCheck, errorMessage[random]);
             return new ChatGPTReturnResponseModel()
@@ -523,15 +523,15 @@ public class ChatGPTConnection : MonoBehaviour
                 }
              );
 
-            isChangePrompt(resText);
+            changePromptIfLastQuestion(resText);
             bool isCheck = isCheckFinish(resText);
-            var text1 = getResponseText(isCheck, resText);
+            var replyText = getResponseText(isCheck, resText);
             
-            Debug.Log("レスポンス:" + text1);
+            Debug.Log("レスポンス:" + replyText);
             
             return new ChatGPTReturnResponseModel()
             {
-                text = text1,
+                text = replyText,
                 isCheck = isCheck,
                 emotion = int.Parse(emotion)
             };
@@ -542,12 +542,12 @@ public class ChatGPTConnection : MonoBehaviour
             Debug.Log("ChatGPT: " + responseJson.choices[0].message.content);
             _messageList.Add(responseJson.choices[0].message);
 
-            isChangePrompt(responseJson.choices[0].message.content);
+            changePromptIfLastQuestion(responseJson.choices[0].message.content);
             bool isCheck = isCheckFinish(responseJson.choices[0].message.content);
-            var text1 = getResponseText(isCheck, responseJson.choices[0].message.content);
+            var replyText = getResponseText(isCheck, responseJson.choices[0].message.content);
             return new ChatGPTReturnResponseModel()
             {
-                text = text1,
+                text = replyText,
                 isCheck = isCheck,
             };
         }
@@ -665,7 +665,7 @@ public class ChatGPTConnection : MonoBehaviour
     /// The switch happens once the reply contains lastQuestion. From then on, part 1 sends
     /// logit_bias with every request.
     /// </summary>
-    private void isChangePrompt(string currentMessage)
+    private void changePromptIfLastQuestion(string currentMessage)
     {
         if (currentMessage.Contains(lastQuestion))
         {
@@ -750,9 +750,8 @@ public class ChatGPTConnection : MonoBehaviour
         {
             try
             {
-                string ret = await ApiSend(userMessage, feedBackModle, _messageList, _promptTemperature, apiUrl, headers);
+                _feedbackData = await ApiSend(userMessage, feedBackModle, _messageList, _promptTemperature, apiUrl, headers);
 
-                _feedbackData = ret;
                 Debug.Log("フィードバックの中身" + _feedbackData);
                 _allFeedbackData = ConvertingDictionary(_feedbackData);
 
@@ -849,9 +848,7 @@ public class ChatGPTConnection : MonoBehaviour
         {
             try
             {
-                string ret = await ApiSend(userMessage, feedBackModle, _feedBackMessageList, _promptJPTemperature, apiUrl, headers);
-
-                _feedbackJPData = ret;
+                _feedbackJPData = await ApiSend(userMessage, feedBackModle, _feedBackMessageList, _promptJPTemperature, apiUrl, headers);
 
                 if (!string.IsNullOrEmpty(_feedbackJPData))
                 {
@@ -871,7 +868,7 @@ public class ChatGPTConnection : MonoBehaviour
                     if (_allFeedbackData.ContainsKey("U_JP"))
                     {
                         // Translations are stored under _JP keys beside the English values, except
-                        // FB, which is overwritten with its Japanese text at 822.
+                        // FB, which is overwritten with its Japanese text below.
                         _allFeedbackData["U_JP"] = _feedbackTranslationData["USER"] ?? "";
                     }
                     else
@@ -894,7 +891,7 @@ public class ChatGPTConnection : MonoBehaviour
                     // and the translation itself is non-empty.
                     if (_allFeedbackData.ContainsKey("CR") && !string.IsNullOrEmpty(_allFeedbackData["CR"]))
                     {
-                        var val = _feedbackTranslationData.TryGetValue("CR", out var v) ? v?.ToString() : "";
+                        var val = _feedbackTranslationData.TryGetValue("CR", out var v) ? v : "";
 
                         if (!string.IsNullOrEmpty(val))
                         {
@@ -913,7 +910,7 @@ public class ChatGPTConnection : MonoBehaviour
 
                     if (_allFeedbackData.ContainsKey("OE") && !string.IsNullOrEmpty(_allFeedbackData["OE"]))
                     {
-                        var val = _feedbackTranslationData.TryGetValue("OE", out var v) ? v?.ToString() : "";
+                        var val = _feedbackTranslationData.TryGetValue("OE", out var v) ? v : "";
 
                         if (!string.IsNullOrEmpty(val)) 
                         {
@@ -991,9 +988,7 @@ public class ChatGPTConnection : MonoBehaviour
             try
             {
                 // This call uses the main chat headers, not the feedback headers.
-                string ret = await ApiSend(message, feedBackModle, _feedBackMessageList, _promptJPTemperature, apiUrl, _headers);
-
-                _feedbackJPData = ret;
+                _feedbackJPData = await ApiSend(message, feedBackModle, _feedBackMessageList, _promptJPTemperature, apiUrl, _headers);
 
                 if (!string.IsNullOrEmpty(_feedbackJPData))
                 {
@@ -1082,8 +1077,8 @@ public class ChatGPTConnection : MonoBehaviour
 
         UnityWebRequest webRequest = null;
 
-        // Attempts stop after MAX_RETRIES failures. Then the popup decides between starting over
-        // with retryCount 0 or breaking out with an empty result.
+        // Attempts stop after MAX_RETRIES + 1 failures. Then the popup decides between starting
+        // over with retryCount 0 or breaking out with an empty result.
         while (retryCount <= MAX_RETRIES)
         {
             using (webRequest = new UnityWebRequest(apiUrl, "POST"))
@@ -1182,7 +1177,7 @@ public class ChatGPTConnection : MonoBehaviour
                 // This fallback runs when the content is not a flat JSON object of strings. It
                 // strips every brace, splits on `,"`, and splits each piece at its first `:` into
                 // key and value, with quotes removed. For example, `{"SG":"Good","SC":"3"}`
-                // becomes the pieces `"SG":"Good` and `SC":"3"`, which give SG=Good and SC=3.
+                // becomes the pieces `"SG":"Good"` and `SC":"3"`, which give SG=Good and SC=3.
                 string[] removeStrings = { "{", "}" };
                 foreach (var removeString in removeStrings)
                 {
@@ -1231,9 +1226,7 @@ public class ChatGPTConnection : MonoBehaviour
         if (_allFeedbackData.ContainsKey(keyName) && _allFeedbackData[keyName] != null)
         {
             // Whitespace is removed before parsing, so " 8 " gives 8. A missing key gives 0.
-            int num = int.Parse(Regex.Replace(_allFeedbackData[keyName], @"\s+", ""));
-
-            return num;
+            return int.Parse(Regex.Replace(_allFeedbackData[keyName], @"\s+", ""));
         }
 
 
@@ -1253,22 +1246,22 @@ public class ChatGPTConnection : MonoBehaviour
             // The message is split on single spaces, and each word must match a list entry
             // completely, ignoring case on the message side. The entries are joined with '|' into
             // a regex alternation.
-            string[] arr = message.Split(" ");
+            string[] words = message.Split(" ");
             var pattern = String.Join("|", _forbiddenWord.forbidden_word);
 
             Debug.Log("NGワード一覧: " + pattern);
 
-            for (int i = 0; i < arr.Length; i++)
+            for (int i = 0; i < words.Length; i++)
             {
-                var targeetStr = arr[i].ToLower();
+                var word = words[i].ToLower();
 
                 //末尾のカンマとピリオドを除去
-                if (Regex.IsMatch(targeetStr, @"[,.?!]+$"))
+                if (Regex.IsMatch(word, @"[,.?!]+$"))
                 {
-                    targeetStr = Regex.Replace(targeetStr, @"[,.?!]+$", "");
+                    word = Regex.Replace(word, @"[,.?!]+$", "");
                 }
 
-                bool isNG = Regex.IsMatch(targeetStr, "^(" + pattern + ")$");
+                bool isNG = Regex.IsMatch(word, "^(" + pattern + ")$");
 
                 if (isNG)
                 {
