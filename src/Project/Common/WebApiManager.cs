@@ -252,9 +252,9 @@ namespace Project.Common {
 				// target size, so pruning stops as soon as the body drops below it. For example, 2
 				// gives 2 * 1024 * 1024 = 2097152 bytes. If no limit is set, the existing
 				// _postSizeLimit and _postSizePrune values are kept.
-				int ps = PlayData.Instance.AITalk_SpeechSize * 1024 * 1024;
-				_postSizeLimit = ps;
-				_postSizePrune = ps;
+				int sizeLimitBytes = PlayData.Instance.AITalk_SpeechSize * 1024 * 1024;
+				_postSizeLimit = sizeLimitBytes;
+				_postSizePrune = sizeLimitBytes;
 			}
 
 			Debug.Log(string.Format("サイズ上限: {0} この値まで削る: {1}", _postSizeLimit, _postSizePrune));
@@ -269,7 +269,7 @@ namespace Project.Common {
 					Debug.Log("会話履歴数 :" + talkHistoryList.Count.ToString());
 					int j = 1;
 					//順番が2→ユーザ音声の順でログを消していく。順番が1のAI音声は削らない
-					int musicType = 0;
+					int turnType = 0;
 
 					// Each loop step walks one entry back from the end of the history. Only
 					// entries whose type is 2 have their payload replaced with an empty string, so
@@ -278,15 +278,15 @@ namespace Project.Common {
 					while (post_size >= _postSizePrune)
 					{
 						//会話履歴のリストを最後尾から順番に見る
-						musicType = System.Convert.ToInt32(talkHistoryList[talkHistoryList.Count - j][0]);
-						Debug.Log("順番 :" + musicType.ToString());
-						if (musicType == 2)
+						turnType = System.Convert.ToInt32(talkHistoryList[talkHistoryList.Count - j][0]);
+						Debug.Log("順番 :" + turnType.ToString());
+						if (turnType == 2)
 						{
 							//2つ目の要素の文字数を調べると、ユーザ音声のサイズ近似値が分かる
-							int userMusicLength = talkHistoryList[talkHistoryList.Count - j][1].ToString().Length;
-							Debug.Log(string.Format("削るバイト数 :{0}", userMusicLength));
+							int userVoiceLength = talkHistoryList[talkHistoryList.Count - j][1].ToString().Length;
+							Debug.Log(string.Format("削るバイト数 :{0}", userVoiceLength));
 							//サイズが削ったので減る
-							post_size -= userMusicLength;
+							post_size -= userVoiceLength;
 							//データを削る
 							talkHistoryList[talkHistoryList.Count - j][1] = "";
 							Debug.Log(string.Format("削った後のバイト数 :{0}", post_size));
@@ -367,12 +367,12 @@ namespace Project.Common {
 			  true, //isError
 			  true, //isCheatWarning
 				  (ret, apiRet) => { apiResult = ret; apiConnection = apiRet; },//comp
-			   (Error _apiResult) => //sleep
+			   (Error error) => //error
 			   {
-				   _deleteErrorCallback(_apiResult);
+				   _deleteErrorCallback(error);
 			   });
-			// This call passes the raw callback rather than wrapping it in ErrorHandler. apiResult
-			// is not null-checked here, so if the completion lambda never ran, this line throws.
+			// apiResult is not null-checked here, so if the completion lambda never ran, this line
+			// throws.
 			if (apiResult.isSuccess == true)
 				_deleteComplateCallback();
 
