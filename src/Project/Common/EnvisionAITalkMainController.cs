@@ -161,7 +161,7 @@ namespace Project.Common
 	    }
 
 	    // Closes the JSON object that the field initializer leaves open, appending the command
-	    // list the lesson runs: show the tutor, open the chat, then show the first reply.
+	    // list the lesson runs: open the chat, show the tutor, then show the first reply.
 	    aiScenario +=  "\"ScenarioList\":[\"Start;\",\"BackGround;back;BackGround\",\"ChatGPTInit;\",\"Char;EmmyTeacher;F01W01;In;Fade;Center;1\",\"ChatGPTResultView\"]}";
 
 	    m_eventSystem = GameObject.FindObjectOfType<EventSystem>();
@@ -284,15 +284,15 @@ namespace Project.Common
 
 	    //フィードバックの準備
 	    string jsonFeedbackPrompt = "";
-	    UnityEngine.Object feedack_prompt = m_scenarioAssetBundle.LoadAsset("feedback_prompt");
-	    if (feedack_prompt == null)
+	    UnityEngine.Object feedbackPromptObj = m_scenarioAssetBundle.LoadAsset("feedback_prompt");
+	    if (feedbackPromptObj == null)
 	    {
 		Debug.Log("FBデータがありません");
 		isFeedback = false;
 	    }
 	    else
 	    {
-		TextAsset feedbackPromptTA = feedack_prompt as TextAsset;
+		TextAsset feedbackPromptTA = feedbackPromptObj as TextAsset;
 		if (feedbackPromptTA != null)
 		{
 		    jsonFeedbackPrompt = feedbackPromptTA.text;
@@ -332,15 +332,15 @@ namespace Project.Common
 	    string jsonFeedbackPromptJp = "";
 	    // The translation prompt uses the same FeedbackPrompt shape. Only user_prompt decides
 	    // whether AI replies get a Japanese translation.
-	    UnityEngine.Object feedack_promptJp = m_scenarioAssetBundle.LoadAsset("translation_prompt.json");
-	    if (feedack_promptJp == null)
+	    UnityEngine.Object feedbackPromptJpObj = m_scenarioAssetBundle.LoadAsset("translation_prompt.json");
+	    if (feedbackPromptJpObj == null)
 	    {
 		Debug.Log("FBJPデータがありません");
 		isFeedbackJp = false;
 	    }
 	    else
 	    {
-		TextAsset feedbackPromptJpTA = feedack_promptJp as TextAsset;
+		TextAsset feedbackPromptJpTA = feedbackPromptJpObj as TextAsset;
 		if (feedbackPromptJpTA != null)
 		{
 		    jsonFeedbackPromptJp = feedbackPromptJpTA.text;
@@ -804,7 +804,7 @@ namespace Project.Common
 	    bgObj.GetComponent<RawImage>().texture = m_backGround.texture;
 	    RectTransform rt = bgObj.GetComponent<RectTransform>();
 	    rt.sizeDelta = new Vector2(750,422);
-	    (rt.transform as RectTransform).anchoredPosition = new Vector2(0, 456);
+	    rt.anchoredPosition = new Vector2(0, 456);
 	}
 
 	/// <summary>
@@ -1069,18 +1069,18 @@ namespace Project.Common
 	    yield return StartCoroutine(SetTexture(runtime, m_titleTexUVFilePack));
 
 	    // テロップを目張りする
-	    GameObject obj = new GameObject();
-	    obj.transform.SetParent(title.transform, false);
-	    obj.name = "blackFilter";
-	    var image = obj.AddComponent<Image>();
+	    GameObject blackFilter = new GameObject();
+	    blackFilter.transform.SetParent(title.transform, false);
+	    blackFilter.name = "blackFilter";
+	    var image = blackFilter.AddComponent<Image>();
 	    image.color = new Color(0, 0, 0, 0.3f);
 
-	    var rectTransform = obj.GetComponent<RectTransform>();
+	    var rectTransform = blackFilter.GetComponent<RectTransform>();
 	    rectTransform.anchorMin = new Vector2(0, 0);
 	    rectTransform.anchorMax = new Vector2(1, 1);
 	    rectTransform.offsetMin = new Vector2(0, 0);
 	    rectTransform.offsetMax = new Vector2(0, 0);
-	    obj.transform.SetAsFirstSibling();
+	    blackFilter.transform.SetAsFirstSibling();
 
 	    // 再生しているアニメーションが終わるまで待つ
 	    ToolSystem.Gfx.AbsoluteLayout abs = runtime.Layout.Root;
@@ -1161,7 +1161,7 @@ namespace Project.Common
 	public virtual IEnumerator CommandStart()
 	{
 	    //生成
-	    m_mainObj = Instantiate(m_mainPrefab) as GameObject;
+	    m_mainObj = Instantiate(m_mainPrefab);
 	    GameObject mainRoot = transform.Find("Main").gameObject;
 	    m_mainObj.transform.SetParent(mainRoot.transform, false);
 
@@ -1451,8 +1451,7 @@ namespace Project.Common
 		// ログにシナリオの情報を追加する
 		AddLog(scenarioDetail);
 
-		float wait = 2f;
-		yield return new WaitForSeconds(wait);
+		yield return new WaitForSeconds(2f);
 
 		if (scenarioDetail.IsWait)
 		{
@@ -1474,7 +1473,7 @@ namespace Project.Common
 		//ここで同じ処理を通すと2回処理をしてしまう（公開単語は1回しか処理しない
 		m_micEventCtrl.IsEndRecordindg = false;
 
-		string test = "";
+		string recognizedText = "";
 		Debug.LogWarning("CommandRecord!");
 		if (PlayData.Instance.isVoiceRecognitionSwitchingEnabled)
 		{
@@ -1514,9 +1513,9 @@ namespace Project.Common
 
 		if (juliusResult.isPass2.Count > 0)
 		{
-		    test = juliusResult.isPass2[0].GetStrResult().ToUpper().TrimStart().TrimEnd();
+		    recognizedText = juliusResult.isPass2[0].GetStrResult().ToUpper().TrimStart().TrimEnd();
 		}
-		Debug.Log("JuliusCheckForSayItDescribeThePictures:ユーザー発話文字列=" + test);
+		Debug.Log("JuliusCheckForSayItDescribeThePictures:ユーザー発話文字列=" + recognizedText);
 
 		phonemeInfo = new ChatGPTPhonemeInfo();
 		// phonemeInfo is replaced on every record. CommandSend and AddSentenceAdvice write into
@@ -1545,9 +1544,9 @@ namespace Project.Common
 		m_evalOncemoreAnimator.gameObject.SetActive(true);
 	    }
 
-	    public void setRecordingStatus(bool newbool)
+	    public void setRecordingStatus(bool recording)
 	    {
-		this.isRecording = newbool;
+		this.isRecording = recording;
 	    }
 
 	    /// <summary>
@@ -1564,7 +1563,7 @@ namespace Project.Common
 		// Whisperへの情報送信
 		//================================
 		//ファイル名取得
-		string DirectoryPath = juliusResult.GetRecordingFilePath();
+		string recordingFilePath = juliusResult.GetRecordingFilePath();
 		Debug.LogWarning("CommandSend : init");
 		// Loops only to resend after a timeout. Every other path leaves with break.
 		while (true)
@@ -1575,9 +1574,7 @@ namespace Project.Common
 		    string apiName = PlayData.Instance.GetApiNameSTT();
 		    Debug.Log("WhisperAPI:" + apiName);
 
-		    UniTask<string> whisperResult = whisperConnection.RequestAsync(apiName, DirectoryPath, _translationPrompt);
-
-		    String result = await whisperResult;
+		    String result = await whisperConnection.RequestAsync(apiName, recordingFilePath, _translationPrompt);
 		    
 		    Debug.LogWarning("CommandSend : Whisper end");
 		    // Debug try mode stops after transcription and queues another Record/Send, so
@@ -1610,8 +1607,7 @@ namespace Project.Common
 			    if (_translationPrompt.Contains(result) && _userSpeech.Count > 0)
 			    {
 				Debug.Log("プロンプトがそのまま返答になったので認識結果を変更");
-				int speech = UnityEngine.Random.Range(0, _userSpeech.Count);
-				result = _userSpeech[speech];
+				result = _userSpeech[UnityEngine.Random.Range(0, _userSpeech.Count)];
 			    }
 			}
 			string voiceText = result;
@@ -1639,9 +1635,7 @@ namespace Project.Common
 			phonemeInfo.recognitionText = result;
 			phonemeInfo.speechOrder = speechOrderCount;
 			//音素情報とユーザー発話文字列が取れた後にチャットGPTに送る
-			UniTask<ChatGPTConnection.ChatGPTReturnResponseModel> textOriginal = chatGPTConnection.RequestAsync(result);
-			ChatGPTConnection.ChatGPTReturnResponseModel text = await textOriginal;
-			textResult = text;
+			textResult = await chatGPTConnection.RequestAsync(result);
 			Debug.LogWarning("CommandSend : ChatGPT end");
 
 			//フィードバック
@@ -1666,9 +1660,7 @@ namespace Project.Common
 				{
 				    //フィードバックデータを受け取る
 				    //一個前のAIの発音データに翻訳を追加
-				    string translationText = "";
-
-				    translationText = chatGPTConnection.GetFeedbackFetchKeyContentString("AI_JP");
+				    string translationText = chatGPTConnection.GetFeedbackFetchKeyContentString("AI_JP");
 				    // This is the AI line from the previous turn, whose translation comes with
 				    // this turn's feedback. The offset then resets, because that line is now
 				    // filled.
@@ -1803,8 +1795,7 @@ namespace Project.Common
 			    //許可を受けた後に翻訳データをもらう
 			    if(isFeedbackJp)
 			    {
-				var responce = chatGPTConnection.TranslationFeedbackResponseForExternal(textResult.text, PlayData.Instance.GetTalkFeedbackLLMModel(), PlayData.Instance.GetApiNameLLM());
-				await responce;
+				await chatGPTConnection.TranslationFeedbackResponseForExternal(textResult.text, PlayData.Instance.GetTalkFeedbackLLMModel(), PlayData.Instance.GetApiNameLLM());
 				chatGPTAIPhonemeInfo.translationText = chatGPTConnection.GetFeedbackFetchKeyContentString("AI_JP");
 			    }
 			    PlayData.Instance.AddChatGPTPhonemeInfo(chatGPTAIPhonemeInfo);
@@ -2138,21 +2129,19 @@ namespace Project.Common
 		{
 		    if (!_isRecovery)
 		    {
-			UniTask<ChatGPTConnection.ChatGPTReturnResponseModel> text = chatGPTConnection.RequestAsync(null);
-
-			textResult = await text;
+			textResult = await chatGPTConnection.RequestAsync(null);
 			chatGPTAIPhonemeInfo = new ChatGPTPhonemeInfo();
 			chatGPTAIPhonemeInfo.part = 1;
 			chatGPTAIPhonemeInfo.recognitionText = textResult.text;
 		    }
 		    else
 		    {
-			ScenarioData.ScenarioDetails retoreData = m_talkLogList.Last();
+			ScenarioData.ScenarioDetails restoreData = m_talkLogList.Last();
 			textResult = new ChatGPTConnection.ChatGPTReturnResponseModel();
-			textResult.text = retoreData.EnglishText;
+			textResult.text = restoreData.EnglishText;
 			chatGPTAIPhonemeInfo = new ChatGPTPhonemeInfo();
 			chatGPTAIPhonemeInfo.part = 1;
-			chatGPTAIPhonemeInfo.recognitionText = retoreData.EnglishText;
+			chatGPTAIPhonemeInfo.recognitionText = restoreData.EnglishText;
 			chatGPTAIPhonemeInfo.speechOrder = speechOrderCount;
 			speechOrderCount++;
 		    }
@@ -2306,7 +2295,7 @@ namespace Project.Common
 	    private bool ExtractIntroInfo(ref ScenarioData.ScenarioDetails detail, in string[] rowInfo)
 	    {
 		detail.JapaneseText = rowInfo[1];
-		detail.IsWait = rowInfo[2].Equals("1") ? true : false;
+		detail.IsWait = rowInfo[2].Equals("1");
 		return true;
 	    }
 
@@ -2323,7 +2312,7 @@ namespace Project.Common
 		detail.Move = rowInfo[3];
 		detail.Effect = rowInfo[4];
 		detail.Position = rowInfo[5];
-		detail.IsWait = rowInfo[6].Equals("1") ? true : false;
+		detail.IsWait = rowInfo[6].Equals("1");
 
 		return true;
 	    }
@@ -2341,7 +2330,7 @@ namespace Project.Common
 		detail.EnglishText = rowInfo[3];
 		detail.VoiceText = rowInfo[4];
 		detail.JuliusText = rowInfo[5];
-		detail.IsWait = rowInfo[6].Equals("1") ? true : false;
+		detail.IsWait = rowInfo[6].Equals("1");
 		if (rowInfo.Length >= 8)
 		{
 		    detail.VoiceFile = rowInfo[7];
@@ -2363,7 +2352,7 @@ namespace Project.Common
                 detail.EnglishText = rowInfo[3];
                 detail.VoiceText = rowInfo[4];
                 detail.JuliusText = rowInfo[5];
-                detail.IsWait = rowInfo[6].Equals("1") ? true : false;
+                detail.IsWait = rowInfo[6].Equals("1");
                 detail.Percentage = float.Parse(rowInfo[7]);
                 detail.Label = rowInfo[8];
                 if (rowInfo.Length >= 10)
@@ -2395,13 +2384,13 @@ namespace Project.Common
 	    private bool ExtractSwitchInfo(ref ScenarioData.ScenarioDetails detail, in string[] rowInfo)
 	    {
 		detail.Name = rowInfo[1];
-		detail.IsHidden = rowInfo[2].Equals("1") ? true : false;
+		detail.IsHidden = rowInfo[2].Equals("1");
 		detail.JapaneseText = rowInfo[3];
 		detail.EnglishText = rowInfo[4];
 		detail.VoiceText = rowInfo[5];
 		detail.JuliusText = rowInfo[6];
 		detail.Label = rowInfo[7];
-		detail.IsRandom = rowInfo[9].Equals("1") ? true : false;
+		detail.IsRandom = rowInfo[9].Equals("1");
 		if (rowInfo.Length >= 11)
 		{
 		    detail.speechID = int.Parse(rowInfo[10]);
@@ -2438,7 +2427,7 @@ namespace Project.Common
 	    private bool ExtractEffectInfo(ref ScenarioData.ScenarioDetails detail, in string[] rowInfo)
 	    {
 		detail.Effect = rowInfo[1];
-		detail.IsWait = rowInfo[2].Equals("1") ? true : false;
+		detail.IsWait = rowInfo[2].Equals("1");
 		return true;
 	    }
 
@@ -2467,7 +2456,7 @@ namespace Project.Common
 	    {
 		detail.Name = SetPlayCharName(PlayData.Instance.m_playCharacterID);
 		detail.JapaneseText = rowInfo[1];
-		detail.IsWait = rowInfo[2].Equals("1") ? true : false;
+		detail.IsWait = rowInfo[2].Equals("1");
 		return true;
 	    }
 
@@ -2477,7 +2466,7 @@ namespace Project.Common
 	    /// </summary>
 	    /// <param name="emotionIndex">感情</param>
 	    /// <returns>キャラクターのファイル名</returns>
-	    private string getEmotionText(int emotionIndex)
+	    private string getEmotionMotion(int emotionIndex)
 	    {
 		string fileName;
 
@@ -2663,7 +2652,6 @@ namespace Project.Common
 	    {
 		//もう一度録音してくださいにモーションを変更する
 		ScenarioData.ScenarioDetails retryData = new ScenarioData.ScenarioDetails();
-		retryData = new ScenarioData.ScenarioDetails();
 		retryData.Command = "Char";
 		retryData.Name = SetPlayCharName(PlayData.Instance.m_playCharacterID);
 		retryData.Motion = "F02W01";
@@ -2703,10 +2691,9 @@ namespace Project.Common
 	    private void addEmotionDetails( int emotionIndex )
 	    {
 	ScenarioData.ScenarioDetails emotionData = new ScenarioData.ScenarioDetails();
-	    emotionData = new ScenarioData.ScenarioDetails();
 	    emotionData.Command = "Char";
 	    emotionData.Name = SetPlayCharName(PlayData.Instance.m_playCharacterID);
-	    emotionData.Motion = getEmotionText(emotionIndex);
+	    emotionData.Motion = getEmotionMotion(emotionIndex);
 	    emotionData.Move = "";
 	    emotionData.Effect = "";
 	    emotionData.Position = "";
@@ -2737,7 +2724,6 @@ namespace Project.Common
 	    {
 	//喋り終わるまで待ち受ける
 	ScenarioData.ScenarioDetails emotionData = new ScenarioData.ScenarioDetails();
-	    emotionData = new ScenarioData.ScenarioDetails();
 	    emotionData.Command = "Char";
 	    emotionData.Name = SetPlayCharName(PlayData.Instance.m_playCharacterID);
 	    emotionData.Motion = "F02M03";
@@ -2874,7 +2860,7 @@ namespace Project.Common
 		JuliusManager.Instance.Clear();
 
 		//julius停止まで待つ
-		while ((int)JuliusManager.GetStatus() != (int)JuliusManager.Status.Uninitialize)
+		while (JuliusManager.GetStatus() != JuliusManager.Status.Uninitialize)
 		{
 		    yield return null;
 		}
@@ -2890,25 +2876,25 @@ namespace Project.Common
 	///フィードバック用の評価追加
 	private void AddSentenceAdvice(string title, string englishText, string japaneseText, int point, int maxPoint, bool isGrammar)
 	{
-	    SentenceAIAdvice add = new SentenceAIAdvice();
+	    SentenceAIAdvice advice = new SentenceAIAdvice();
 
-	    add.adviceTitle = title;
-	    add.adviceEnglishText = englishText;
-	    add.adviceJapaneseText = japaneseText;
+	    advice.adviceTitle = title;
+	    advice.adviceEnglishText = englishText;
+	    advice.adviceJapaneseText = japaneseText;
 
 	    if (isGrammar)
 	    {
-		add.grammarPoint = point;
-		add.grammarMaxPoint = maxPoint;
+		advice.grammarPoint = point;
+		advice.grammarMaxPoint = maxPoint;
 	    }
 	    else
 	    {
-		add.contentPoint = point;
-		add.contentMaxPoint = maxPoint;
+		advice.contentPoint = point;
+		advice.contentMaxPoint = maxPoint;
 	    }
 	    //GrammarAndConversationAdvice 文法・会話のポイント
 	    //WaysToExpand 表現の幅を広げる
-	    phonemeInfo.SentenceAIAdvicesList.Add(add);
+	    phonemeInfo.SentenceAIAdvicesList.Add(advice);
 	}
 
 	[Serializable]
