@@ -165,10 +165,10 @@ namespace Project.Result
 			{
                 // The talk log goes to the first page object, which is the Talk page by position.
                 // If that page has no log control, this step is skipped.
-                var obj = _pageObjs[0].gameObject.GetComponentInChildren<EnvisionLogControl>();
-                if (obj)
+                var logControl = _pageObjs[(int)PageType.Talk].gameObject.GetComponentInChildren<EnvisionLogControl>();
+                if (logControl)
 				{
-                    obj.SetLogList(PlayData.Instance.m_talkLogList);
+                    logControl.SetLogList(PlayData.Instance.m_talkLogList);
                 }
 			}
 
@@ -197,8 +197,8 @@ namespace Project.Result
             var isTalk = PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK;
 
             // 会話は決め打ち
-            _medal.sprite = isTalk ? _medalSprites[3] : _medalSprites[3];
-            _animMedal.sprite = isTalk ? _medalSprites[3] : _medalSprites[3];
+            _medal.sprite = isTalk ? _medalSprites[(int)MedalType.Gold] : _medalSprites[(int)MedalType.Gold];
+            _animMedal.sprite = isTalk ? _medalSprites[(int)MedalType.Gold] : _medalSprites[(int)MedalType.Gold];
             _achievementRate.text = isTalk ? "100" : "";
             _animAchievementRate.text = isTalk ? "100" : "";
 
@@ -330,8 +330,8 @@ namespace Project.Result
             _answerText.gameObject.SetActive(isEnvision);
             _animAnswerText.gameObject.SetActive(isEnvision);
             // The answer rate is filled in only for grammar and vocabulary lessons when
-            // IsEnvisionFlag is set. Otherwise the answer text stays hidden and the rate keeps the
-            // value given by SetEvaluation.
+            // IsEnvisionFlag is set. Otherwise the answer text is left as it is and the rate keeps
+            // the value given by SetEvaluation.
             if (PlayData.Instance.IsEnvisionFlag && isEnvision)
             {
                 SetAnswerRate();
@@ -361,7 +361,7 @@ namespace Project.Result
 
         private IEnumerator CallAPI()
         {
-            // The recommendation list is rebuilt while the screen is faded out, so the change is
+            // The recommendation list is cleared while the screen is faded out, so the change is
             // not seen. Each fade waits until FadeManager reports that it has finished.
             FadeManager.FadeOut();
 
@@ -640,8 +640,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[4];
                         _evaluationText.text = $"バッチリですね！\n英会話、ぜひ楽しんでください！";
                         _animEvaluationText.text = $"バッチリですね！\n英会話、ぜひ楽しんでください！";
-                        _medal.sprite = _medalSprites[3];
-                        _animMedal.sprite = _medalSprites[3];
+                        _medal.sprite = _medalSprites[(int)MedalType.Gold];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.Gold];
                         break;
 
                     //silver
@@ -650,8 +650,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[2];
                         _evaluationText.text = $"しっかり予習・復習できていますね。\n英会話ぜひ実践してみてください！";
                         _animEvaluationText.text = $"しっかり予習・復習できていますね。\n英会話ぜひ実践してみてください！";
-                        _medal.sprite = _medalSprites[2];
-                        _animMedal.sprite = _medalSprites[2];
+                        _medal.sprite = _medalSprites[(int)MedalType.Silver];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.Silver];
                         break;
 
                     //bronze
@@ -660,8 +660,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[1];
                         _evaluationText.text = $"その調子です！\nさらなるレベルアップを目指しましょう！";
                         _animEvaluationText.text = $"その調子です！\nさらなるレベルアップを目指しましょう！";
-                        _medal.sprite = _medalSprites[1];
-                        _animMedal.sprite = _medalSprites[1];
+                        _medal.sprite = _medalSprites[(int)MedalType.Bronze];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.Bronze];
                         break;
 
                     //none
@@ -670,8 +670,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[0];
                         _evaluationText.text = $"練習あるのみです！\nぜひもう一度チャレンジしてみてください！";
                         _animEvaluationText.text = $"練習あるのみです！\nぜひもう一度チャレンジしてみてください！";
-                        _medal.sprite = _medalSprites[0];
-                        _animMedal.sprite = _medalSprites[0];
+                        _medal.sprite = _medalSprites[(int)MedalType.None];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.None];
                         break;
                 }
 
@@ -739,8 +739,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[4];
                         _evaluationText.text = $"バッチリですね！\n英会話、ぜひ楽しんでください！";
                         _animEvaluationText.text = $"バッチリですね！\n英会話、ぜひ楽しんでください！";
-                        _medal.sprite = _medalSprites[3];
-                        _animMedal.sprite = _medalSprites[3];
+                        _medal.sprite = _medalSprites[(int)MedalType.Gold];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.Gold];
                         _achievementRate.text = "100";
                         _animAchievementRate.text = "100";
                         break;
@@ -751,8 +751,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[2];
                         _evaluationText.text = $"しっかり予習・復習できていますね。\n英会話ぜひ実践してみてください！";
                         _animEvaluationText.text = $"しっかり予習・復習できていますね。\n英会話ぜひ実践してみてください！";
-                        _medal.sprite = _medalSprites[2];
-                        _animMedal.sprite = _medalSprites[2];
+                        _medal.sprite = _medalSprites[(int)MedalType.Silver];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.Silver];
                         _achievementRate.text = "75";
                         _animAchievementRate.text = "75";
                         break;
@@ -763,8 +763,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[1];
                         _evaluationText.text = $"その調子です!\nさらなるレベルアップを目指しましょう！";
                         _animEvaluationText.text = $"その調子です!\nさらなるレベルアップを目指しましょう！";
-                        _medal.sprite = _medalSprites[1];
-                        _animMedal.sprite = _medalSprites[1];
+                        _medal.sprite = _medalSprites[(int)MedalType.Bronze];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.Bronze];
                         _achievementRate.text = "50";
                         _animAchievementRate.text = "50";
                         break;
@@ -779,8 +779,8 @@ namespace Project.Result
                             _animEvaluation.sprite = _evaluationSprites[0];
                             _evaluationText.text = $"練習あるのみです！\nぜひもう一度チャレンジしてみてください！";
                             _animEvaluationText.text = $"練習あるのみです！\nぜひもう一度チャレンジしてみてください！";
-                            _medal.sprite = _medalSprites[0];
-                            _animMedal.sprite = _medalSprites[0];
+                            _medal.sprite = _medalSprites[(int)MedalType.None];
+                            _animMedal.sprite = _medalSprites[(int)MedalType.None];
                             _achievementRate.text = "25";
                             _animAchievementRate.text = "25";
                         }
@@ -790,8 +790,8 @@ namespace Project.Result
                             _animEvaluation.sprite = _evaluationSprites[3];
                             _evaluationText.text = $"ナイストライ！\nどんどんチャレンジしていきましょう！";
                             _animEvaluationText.text = $"ナイストライ！\nどんどんチャレンジしていきましょう！";
-                            _medal.sprite = _medalSprites[0];
-                            _animMedal.sprite = _medalSprites[0];
+                            _medal.sprite = _medalSprites[(int)MedalType.None];
+                            _animMedal.sprite = _medalSprites[(int)MedalType.None];
                             _achievementRate.text = "0";
                             _animAchievementRate.text = "0";
                         }
@@ -802,8 +802,8 @@ namespace Project.Result
                         _animEvaluation.sprite = _evaluationSprites[3];
                         _evaluationText.text = $"ナイストライ！\nどんどんチャレンジしていきましょう！";
                         _animEvaluationText.text = $"ナイストライ！\nどんどんチャレンジしていきましょう！";
-                        _medal.sprite = _medalSprites[0];
-                        _animMedal.sprite = _medalSprites[0];
+                        _medal.sprite = _medalSprites[(int)MedalType.None];
+                        _animMedal.sprite = _medalSprites[(int)MedalType.None];
                         _achievementRate.text = "0";
                         _animAchievementRate.text = "0";
                         break;
@@ -817,19 +817,19 @@ namespace Project.Result
                     _medal.enabled = true;
                     _animMedal.enabled = true;
 
-                    var achievementRate = _achievementRate.gameObject.transform.localPosition;
-                    var answerText = _answerText.gameObject.transform.localPosition;
-                    achievementRate.x += 78.4f;
-                    answerText.x += 78.4f;
-                    _achievementRate.gameObject.transform.localPosition = new Vector3(achievementRate.x, achievementRate.y - 5, achievementRate.z);
-                    _answerText.gameObject.transform.localPosition = new Vector3(answerText.x, answerText.y - 5, answerText.z);
+                    var achievementRatePos = _achievementRate.gameObject.transform.localPosition;
+                    var answerTextPos = _answerText.gameObject.transform.localPosition;
+                    achievementRatePos.x += 78.4f;
+                    answerTextPos.x += 78.4f;
+                    _achievementRate.gameObject.transform.localPosition = new Vector3(achievementRatePos.x, achievementRatePos.y - 5, achievementRatePos.z);
+                    _answerText.gameObject.transform.localPosition = new Vector3(answerTextPos.x, answerTextPos.y - 5, answerTextPos.z);
 
-                    achievementRate = _animAchievementRate.gameObject.transform.localPosition;
-                    answerText = _animAnswerText.gameObject.transform.localPosition;
-                    achievementRate.x += 78.4f;
-                    answerText.x += 78.4f;
-                    _animAchievementRate.gameObject.transform.localPosition = new Vector3(achievementRate.x, achievementRate.y - 5, achievementRate.z);
-                    _animAnswerText.gameObject.transform.localPosition = new Vector3(answerText.x, answerText.y - 5, answerText.z);
+                    achievementRatePos = _animAchievementRate.gameObject.transform.localPosition;
+                    answerTextPos = _animAnswerText.gameObject.transform.localPosition;
+                    achievementRatePos.x += 78.4f;
+                    answerTextPos.x += 78.4f;
+                    _animAchievementRate.gameObject.transform.localPosition = new Vector3(achievementRatePos.x, achievementRatePos.y - 5, achievementRatePos.z);
+                    _animAnswerText.gameObject.transform.localPosition = new Vector3(answerTextPos.x, answerTextPos.y - 5, answerTextPos.z);
                 }
             }
         }
@@ -868,35 +868,35 @@ namespace Project.Result
             var rate = Mathf.FloorToInt(correct / (float)total * 100f);
             _achievementRate.text = rate.ToString();
 
-            var achievementRate = _achievementRate.gameObject.transform.localPosition;
-            var answerText = _answerText.gameObject.transform.localPosition;
+            var achievementRatePos = _achievementRate.gameObject.transform.localPosition;
+            var answerTextPos = _answerText.gameObject.transform.localPosition;
 
             if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING ||
                 PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE)
             {
                 // This branch always runs, because SetAnswerRate is only called for these two
                 // cases. With it, the rate and answer texts move 78.4 right and 19 down.
-                achievementRate.x += 78.4f;
-                answerText.x += 78.4f;
+                achievementRatePos.x += 78.4f;
+                answerTextPos.x += 78.4f;
             }
 
-            _achievementRate.gameObject.transform.localPosition = new Vector3(achievementRate.x, achievementRate.y - 19, achievementRate.z);
-            _answerText.gameObject.transform.localPosition = new Vector3(answerText.x, answerText.y - 19, answerText.z);
+            _achievementRate.gameObject.transform.localPosition = new Vector3(achievementRatePos.x, achievementRatePos.y - 19, achievementRatePos.z);
+            _answerText.gameObject.transform.localPosition = new Vector3(answerTextPos.x, answerTextPos.y - 19, answerTextPos.z);
 
             _animAchievementRate.text = rate.ToString();
 
-            achievementRate = _animAchievementRate.gameObject.transform.localPosition;
-            answerText = _animAnswerText.gameObject.transform.localPosition;
+            achievementRatePos = _animAchievementRate.gameObject.transform.localPosition;
+            answerTextPos = _animAnswerText.gameObject.transform.localPosition;
 
             if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING ||
                 PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE)
             {
-                achievementRate.x += 78.4f;
-                answerText.x += 78.4f;
+                achievementRatePos.x += 78.4f;
+                answerTextPos.x += 78.4f;
             }
 
-            _animAchievementRate.gameObject.transform.localPosition = new Vector3(achievementRate.x, achievementRate.y - 19, achievementRate.z);
-            _animAnswerText.gameObject.transform.localPosition = new Vector3(answerText.x, answerText.y - 19, answerText.z);
+            _animAchievementRate.gameObject.transform.localPosition = new Vector3(achievementRatePos.x, achievementRatePos.y - 19, achievementRatePos.z);
+            _animAnswerText.gameObject.transform.localPosition = new Vector3(answerTextPos.x, answerTextPos.y - 19, answerTextPos.z);
         }
 
         /// <summary>
@@ -906,49 +906,48 @@ namespace Project.Result
         /// </summary>
         private void VocabularyAnsSort()
         {
-            var trueData = new List<Common.OrgPlayError>();
-            var falseData = new List<Common.OrgPlayError>();
-            var number = 0;
+            var incorrectData = new List<Common.OrgPlayError>();
+            var correctData = new List<Common.OrgPlayError>();
+            var incorrectCount = 0;
 
             for (var i = 0; i < PlayData.Instance.GameResult.orgPlayError.Count; i++)
             {
                 if (PlayData.Instance.GameResult.orgPlayError[i].crrect == false)
                 {
-                    trueData.Add(PlayData.Instance.GameResult.orgPlayError[i]);
-                    number++;
-                    if (number >= 3)
+                    incorrectData.Add(PlayData.Instance.GameResult.orgPlayError[i]);
+                    incorrectCount++;
+                    if (incorrectCount >= 3)
                     {
                         break;
                     }
                 }
             }
 
-            trueData.Sort(CompareByTime);
+            incorrectData.Sort(CompareByTime);
 
-            falseData = new List<Common.OrgPlayError>();
-            number = 0;
+            incorrectCount = 0;
 
             for (var i = 0; i < PlayData.Instance.GameResult.orgPlayError.Count; i++)
             {
                 if (PlayData.Instance.GameResult.orgPlayError[i].crrect == true)
                 {
-                    falseData.Add(PlayData.Instance.GameResult.orgPlayError[i]);
+                    correctData.Add(PlayData.Instance.GameResult.orgPlayError[i]);
                 }
                 else
                 {
-                    number++;
-                    if (number >= 3)
+                    incorrectCount++;
+                    if (incorrectCount >= 3)
                     {
                         break;
                     }
                 }
             }
 
-            falseData.Sort(CompareByTime);
+            correctData.Sort(CompareByTime);
 
-            trueData.AddRange(falseData);
+            incorrectData.AddRange(correctData);
 
-            PlayData.Instance.GameResult.orgPlayError = trueData;
+            PlayData.Instance.GameResult.orgPlayError = incorrectData;
         }
 
         /// <summary>
