@@ -230,8 +230,8 @@ namespace Project.Common
             //! 発話者の把握
             if (string.IsNullOrEmpty(details.Name))
             {
-                nodeInstance.transform.Find("Npc").gameObject.SetActive(false);
-                nodeInstance.transform.Find("Player").gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_NPC_OBJ_NAME).gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_PLAYER_OBJ_NAME).gameObject.SetActive(false);
             }
             else if (NODE_PLAYER_OBJ_NAME.Equals(details.Name))
             {
@@ -252,11 +252,11 @@ namespace Project.Common
                 // AI指定
                 if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK)
                 {
-                    nodeInstance.transform.Find("Feedback").gameObject.SetActive(false);
+                    nodeInstance.transform.Find(NODE_FEEDBACK_OBJ_NAME).gameObject.SetActive(false);
                 }
 
-                nodeInstance.transform.Find("Npc").gameObject.SetActive(false);
-                nodeInstance.transform.Find("Monologue").gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_NPC_OBJ_NAME).gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_MONOLOGUE_OBJ_NAME).gameObject.SetActive(false);
             }
             else if (NODE_FEEDBACK_OBJ_NAME.Equals(details.Name) & isOrgFeedBack)
             {
@@ -271,9 +271,9 @@ namespace Project.Common
                     isCharIcon = false;
                 }
 
-                nodeInstance.transform.Find("Player").gameObject.SetActive(false);
-                nodeInstance.transform.Find("Npc").gameObject.SetActive(false);
-                nodeInstance.transform.Find("Monologue").gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_PLAYER_OBJ_NAME).gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_NPC_OBJ_NAME).gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_MONOLOGUE_OBJ_NAME).gameObject.SetActive(false);
             }
             else
             {
@@ -282,13 +282,13 @@ namespace Project.Common
 
                 // 表示設定
                 isPlayer = false;
-                nodeInstance.transform.Find("Player").gameObject.SetActive(false);
-                nodeInstance.transform.Find("Monologue").gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_PLAYER_OBJ_NAME).gameObject.SetActive(false);
+                nodeInstance.transform.Find(NODE_MONOLOGUE_OBJ_NAME).gameObject.SetActive(false);
                 
                 //AI指定
                 if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK)
                 {
-                    nodeInstance.transform.Find("Feedback").gameObject.SetActive(false);
+                    nodeInstance.transform.Find(NODE_FEEDBACK_OBJ_NAME).gameObject.SetActive(false);
                 }
                                 
                 // This assumes the prefab has at least one active Image named FaceImage. Otherwise
@@ -302,39 +302,39 @@ namespace Project.Common
                 switch (charName)
                 {
                     case "Alicia":
-                        images[0].sprite = m_CharIcons[0];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Alicia];
                         break;
                     case "Ralph":
-                        images[0].sprite = m_CharIcons[2];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Ralph];
                         break;
                     case "Lindsey":
                         //AI指定 発話中の衣装からアイコン、プレイヤー選択の衣装をアイコン
                         if(PlayData.Instance.m_playCharacterNameEn == "LindseyCasual")
                         {
-                            images[0].sprite = m_CharIcons[4];
+                            images[0].sprite = m_CharIcons[(int)CharIndex.LindseyCasual];
                         }
                         else
                         {
-                            images[0].sprite = m_CharIcons[3];
+                            images[0].sprite = m_CharIcons[(int)CharIndex.Lindsey];
                         }
                         break;
                     case "Ted":
-                        images[0].sprite = m_CharIcons[5];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Ted];
                         break;
                     case "Emmy":
-                        images[0].sprite = m_CharIcons[1];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Emmy];
                         break;
                         case "John":
-                        images[0].sprite = m_CharIcons[6];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.John];
                         break;
                         case "Geppetto":
-                        images[0].sprite = m_CharIcons[7];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Gett];
                         break;
                         case "Daniel":
-                        images[0].sprite = m_CharIcons[8];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Daniel];
                         break;
                     default:
-                        images[0].sprite = m_CharIcons[1];
+                        images[0].sprite = m_CharIcons[(int)CharIndex.Emmy];
                         break;
                 }
 
@@ -382,19 +382,19 @@ namespace Project.Common
                         switch (nodeName)
                         {
                             case NODE_SENTENCE_FEEDBACK_OBJ_NAME:
-                                txtTemp = (string)details.feedBackText;
+                                txtTemp = details.feedBackText;
                                 break;
                             case NODE_SENTENCE_POINT_EN_OBJ_NAME:
-                                txtTemp = (string)details.pointEnglishText;
+                                txtTemp = details.pointEnglishText;
                                 break;
                             case NODE_SENTENCE_POINT_JP_OBJ_NAME:
-                                txtTemp = (string)details.pointJapaneseText;
+                                txtTemp = details.pointJapaneseText;
                                 break;
                             case NODE_SENTENCE_ADVISE_EN_OBJ_NAME:
-                                txtTemp = (string)details.adviseEnglishText;
+                                txtTemp = details.adviseEnglishText;
                                 break;
                             case NODE_SENTENCE_ADVISE_JP_OBJ_NAME:
-                                txtTemp = (string)details.adviseJapaneseText;
+                                txtTemp = details.adviseJapaneseText;
                                 break;
                             default:
                                 txtTemp = string.Empty;
@@ -536,8 +536,7 @@ namespace Project.Common
                                 case NODE_TOTAL_SCORE_TEXT_OBJ_NAME:
                                     // The total shown here is the same sum that GetStarCount
                                     // rates, so the number and the image always agree.
-                                    int total = (details.grammarScore + details.contentScore);
-                                    txtTemp = total.ToString();
+                                    txtTemp = (details.grammarScore + details.contentScore).ToString();
                                     break;
                                 case NODE_GRAMMAR_SCORE_TEXT_OBJ_NAME:
                                     txtTemp = details.grammarScore.ToString();
@@ -847,10 +846,10 @@ namespace Project.Common
             else
             {
                 
-                var model = ModelManager.GetAudioSource(charName);
+                var modelVoiceSource = ModelManager.GetAudioSource(charName);
 
                 // 声を再生して応答を待つ
-                yield return VoiceManager.PlayVoice(PlayData.Instance.PlayGameId.ToString(), voiceFile, GetScenarioType(), charName, text, model, (res) => result = res);
+                yield return VoiceManager.PlayVoice(PlayData.Instance.PlayGameId.ToString(), voiceFile, GetScenarioType(), charName, text, modelVoiceSource, (res) => result = res);
             }
         }
 
