@@ -47,7 +47,7 @@ public class AIConversationModalController : MonoBehaviour
     private bool _isBackUpData;
     private bool _isEtcBackUpData;
     private string[] _backUpFiles;
-    private LessonApiData isLessonApiData = null;
+    private LessonApiData _lessonApiData = null;
 
     private EnvisionScenarioManager _scenarioManager;
     private string defaultCharacterName;
@@ -71,7 +71,7 @@ public class AIConversationModalController : MonoBehaviour
 
         // LessonApiData and SettingApiData are added at runtime, so each modal instance owns its
         // own copies.
-        isLessonApiData = gameObject.AddComponent<LessonApiData>();
+        _lessonApiData = gameObject.AddComponent<LessonApiData>();
 
 
         m_cancel.onClick.AddListener(() =>
@@ -138,7 +138,7 @@ public class AIConversationModalController : MonoBehaviour
         var promptAsset = (TextAsset)scenarioAssetBundle.LoadAsset("prompt");
 
         string promptText = "";
-        var _log_bias = new Dictionary<int, int>();
+        var logitBias = new Dictionary<int, int>();
         if (promptAsset != null)
         {
             promptText = promptAsset.text;
@@ -149,9 +149,9 @@ public class AIConversationModalController : MonoBehaviour
             Debug.LogWarning("データの読み込みに失敗しました。");
         }
 
-        string _removeString = "";
+        string keptJsonText = "";
         var reader = new System.IO.StringReader(promptText);
-        bool isInSeparete = false;
+        bool isInLogitBiasBlock = false;
         // The prompt asset is scanned line by line. Lines inside the "logit_bias" block are taken
         // out and parsed by hand, because JsonUtility cannot fill a Dictionary; every other line
         // is kept to rebuild JSON that JsonUtility can read. An empty or missing prompt gives an
@@ -177,18 +177,18 @@ public class AIConversationModalController : MonoBehaviour
                 // block. Such a line is dropped, and its pairs are never read.
                 if (line.Contains("}"))
                 {
-                    isInSeparete = false;
+                    isInLogitBiasBlock = false;
                 }
                 else
                 {
-                    isInSeparete = true;
+                    isInLogitBiasBlock = true;
                 }
             }
-            else if (isInSeparete)
+            else if (isInLogitBiasBlock)
             {
                 if (line.Contains("}"))
                 {
-                    isInSeparete = false;
+                    isInLogitBiasBlock = false;
                 }
                 else
                 {
@@ -196,14 +196,14 @@ public class AIConversationModalController : MonoBehaviour
                     // digits, which become key and value. For example, `"1234": -100` gives key
                     // 1234 and value -100. A line with fewer than two numbers throws, and a
                     // repeated key throws from Dictionary.Add.
-                    MatchCollection test = Regex.Matches(line, @"-?[0-9]{1,6}");
-                    _log_bias.Add(Int32.Parse(test[0].Value), Int32.Parse(test[1].Value));
+                    MatchCollection numberMatches = Regex.Matches(line, @"-?[0-9]{1,6}");
+                    logitBias.Add(Int32.Parse(numberMatches[0].Value), Int32.Parse(numberMatches[1].Value));
                 }
             }
             else
             {
                 // CRLF is added back so that the kept lines form one JSON text again.
-                _removeString += line + "\r\n";
+                keptJsonText += line + "\r\n";
             }
         }
 
@@ -214,8 +214,8 @@ public class AIConversationModalController : MonoBehaviour
 
         // The rebuilt text must parse to an object with non-null first and second sections,
         // because the logging below dereferences them.
-        var jsonData = JsonUtility.FromJson<EnvisionAITalkMainController.LoadData>(_removeString);
-        jsonData.logit_bias = _log_bias;
+        var jsonData = JsonUtility.FromJson<EnvisionAITalkMainController.LoadData>(keptJsonText);
+        jsonData.logit_bias = logitBias;
 
         // "John" is the fallback only when the prompt names no default character. A resumable
         // backup below can still override it.
@@ -260,11 +260,11 @@ public class AIConversationModalController : MonoBehaviour
         }
 
         // 対象のコンテンツを探してキャラクターのリストを持ってくる
-        List<OrganizationLessonListResponse.ContentCharacterList> languages = PlayData.Instance.isOrganizationLessonLists.contens
+        List<OrganizationLessonListResponse.ContentCharacterList> characterList = PlayData.Instance.isOrganizationLessonLists.contens
              .FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id).characterList;
-        PlayData.Instance.m_playCharacterNameEn = languages.FirstOrDefault(x => x.characterNameEn == defaultCharacterName).characterNameEn;
+        PlayData.Instance.m_playCharacterNameEn = characterList.FirstOrDefault(x => x.characterNameEn == defaultCharacterName).characterNameEn;
 
-        PlayData.Instance.charaIdList = languages;
+        PlayData.Instance.charaIdList = characterList;
 
         // While resuming, the recovery notice replaces the ticket group, because a resumed lesson
         // does not go through LessonStart below.
@@ -365,11 +365,11 @@ public class AIConversationModalController : MonoBehaviour
         }
 
         //選択したキャラクターの情報＆会話開始登録
-        yield return isLessonApiData.LessonStart(contentCase, id);
+        yield return _lessonApiData.LessonStart(contentCase, id);
 
         // A null start response means the server did not register the lesson, so the learner
         // returns to study home.
-        if (isLessonApiData.isOrganizationStartResponse != null)
+        if (_lessonApiData.isOrganizationStartResponse != null)
         {
             //サイレントモードボタンのオン・オフ情報がある場合
             if (m_isSilentModeHeadsActive && m_silentModeHeadsController.IsFutureDisplayDisabled())
@@ -454,33 +454,33 @@ public class AIConversationModalController : MonoBehaviour
     private void SetCharacterInfo()
     {
         //キャラクター情報をセット
-        List<OrganizationLessonListResponse.ContentCharacterList> characterID =
+        List<OrganizationLessonListResponse.ContentCharacterList> characterList =
             PlayData.Instance.isOrganizationLessonLists.contens.FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id).characterList;
 
         // m_playCharacterID must be in the current content's character list. Otherwise
         // FirstOrDefault returns null and the name lookup throws.
         SetCharacterIcon(PlayData.Instance.m_playCharacterID,
-            characterID.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameJp);
+            characterList.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameJp);
 
-        PlayData.Instance.m_playCharacterNameEn = characterID.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameEn;
+        PlayData.Instance.m_playCharacterNameEn = characterList.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameEn;
     }
 
     // キャラクター選択でのキャラクター情報設定
     private void SetCharacterInfoModal()
     {
-        var testHumanData = DataManager.Instance.GetLive2DDatas();
+        var live2DCharacterIds = DataManager.Instance.GetLive2DDatas();
 
         //キャラクター情報をセット
-        List<OrganizationLessonListResponse.ContentCharacterList> characterID =
+        List<OrganizationLessonListResponse.ContentCharacterList> characterList =
 
             PlayData.Instance.isOrganizationLessonLists.contens.FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id).characterList;
 
-        if (characterID != null)
+        if (characterList != null)
         {
             //前のキャラクター情報が保持されている場合
             if (PlayData.Instance.MyCharacterId > 0)
             {
-                foreach (var ccl in characterID)
+                foreach (var ccl in characterList)
                 {
                     if (ccl.characterId == PlayData.Instance.MyCharacterId)
                     {
@@ -503,20 +503,20 @@ public class AIConversationModalController : MonoBehaviour
                 // throws on an empty result.
                 if (PlayData.Instance.m_playCharacterID == 0)
                 {
-                    var character = characterID.Where(x => x.characterNameEn == defaultCharacterName).ToArray();
+                    var character = characterList.Where(x => x.characterNameEn == defaultCharacterName).ToArray();
                     SetCharacterIcon(character[0].characterId, character[0].characterNameJp);
                 }
             }
             else
             {
-                foreach (var ccl in characterID)
+                foreach (var ccl in characterList)
                 {
                     if (ccl.characterNameEn == defaultCharacterName)
                     {
                         // Without a previous id, the icon id comes from the Live2D data table
                         // keyed by English name, not from the list's characterId. That entry must
                         // parse as an integer.
-                        var id = Int32.Parse(testHumanData[ccl.characterNameEn]);
+                        var id = Int32.Parse(live2DCharacterIds[ccl.characterNameEn]);
                         SetCharacterIcon(id, ccl.characterNameJp);
 
                         // リストを追加する
@@ -539,7 +539,7 @@ public class AIConversationModalController : MonoBehaviour
 
             // リストを追加する
             PlayData.Instance.m_selectCharacterName.Add(m_characterName.text);
-            PlayData.Instance.m_selectCharacterID.Add(Convert.ToInt32(PlayData.Instance.m_playCharacterID));
+            PlayData.Instance.m_selectCharacterID.Add(PlayData.Instance.m_playCharacterID);
         }
     }
 
@@ -585,7 +585,7 @@ public class AIConversationModalController : MonoBehaviour
     }
 
     /// <summary>キャラクタの画像を変更</summary>
-    private void SetCharacterIcon(int charID, string characterNameEn)
+    private void SetCharacterIcon(int charID, string characterName)
     {
         // Ids 1 to 14 map to m_CharacterList[id - 1], so the array needs at least 14 sprites.
         // Other ids keep the current sprite but are still stored as the play character.
@@ -638,7 +638,7 @@ public class AIConversationModalController : MonoBehaviour
         }
 
         //キャラクター名を変更する
-        m_characterName.text = characterNameEn;
+        m_characterName.text = characterName;
         PlayData.Instance.m_playCharacterID = charID;
     }
 
@@ -651,13 +651,13 @@ public class AIConversationModalController : MonoBehaviour
     {
         string promptText = "";
 
-        var fbPromptText1 = scenarioAssetBundle.LoadAsset("feedback_prompt");
-        if (fbPromptText1 == null)
+        var feedbackPromptObject = scenarioAssetBundle.LoadAsset("feedback_prompt");
+        if (feedbackPromptObject == null)
         {
             Debug.Log("FBデータがありません");
             return;
         }
-        var feedbackPromptAsset = (TextAsset)fbPromptText1;
+        var feedbackPromptAsset = (TextAsset)feedbackPromptObject;
         if (feedbackPromptAsset != null)
         {
             promptText = feedbackPromptAsset.text;
@@ -684,14 +684,14 @@ public class AIConversationModalController : MonoBehaviour
         // 日本語の返答
         string promptTextJP = "";
 
-        UnityEngine.Object fbPromptTextJP = scenarioAssetBundle.LoadAsset("translation_prompt");
-        if (fbPromptTextJP == null)
+        UnityEngine.Object translationPromptObject = scenarioAssetBundle.LoadAsset("translation_prompt");
+        if (translationPromptObject == null)
         {
             Debug.Log("FBJPデータがありません");
         }
         else
         {
-            var jpPromptAsset = (TextAsset)fbPromptTextJP;
+            var jpPromptAsset = (TextAsset)translationPromptObject;
             if (jpPromptAsset != null)
             {
                 promptTextJP = jpPromptAsset.text;

@@ -161,12 +161,12 @@ public class AIConversationRreturnModalController : MonoBehaviour
             yield break;
         }
 
-        void TransEveALlCurriculumUnits(MaterialUnitListResponse teachingMaterialdata, string materialName)
+        void TransitionToBackupUnit(MaterialUnitListResponse unitListResponse, string materialName)
         {
-            var unitCount = teachingMaterialdata.unitDatas.Count;
+            var unitCount = unitListResponse.unitDatas.Count;
             // The unit is found by exact title equality. If nothing matches, no scene change
             // happens and the continuation IDs are left as they were.
-            var unit = teachingMaterialdata.unitDatas.FirstOrDefault(x => x.unitTitle == m_unitName);
+            var unit = unitListResponse.unitDatas.FirstOrDefault(x => x.unitTitle == m_unitName);
             Debug.Log("教材名" + m_materialName + "ユニット名" + unit?.unitTitle);
             if (unit != null)
             {
@@ -193,7 +193,7 @@ public class AIConversationRreturnModalController : MonoBehaviour
             }
         }
 
-        TransEveALlCurriculumUnits(materialUnitListResponse, m_materialName);
+        TransitionToBackupUnit(materialUnitListResponse, m_materialName);
     }
 
     private IEnumerator ChangeMicPage()
@@ -300,8 +300,8 @@ public class AIConversationRreturnModalController : MonoBehaviour
                 // is also absent, indexing [0] throws, and Start catches it and hides the modal.
                 if (PlayData.Instance.m_playCharacterID == 0)
                 {
-                    var backupCharacterName = charList.Where(x => x.characterNameEn == defaultCharacterName).ToArray();
-                    SetCharacterIcon(backupCharacterName[0].characterId, backupCharacterName[0].characterNameJp);
+                    var defaultCharacters = charList.Where(x => x.characterNameEn == defaultCharacterName).ToArray();
+                    SetCharacterIcon(defaultCharacters[0].characterId, defaultCharacters[0].characterNameJp);
                 }
             }
             else
@@ -332,7 +332,7 @@ public class AIConversationRreturnModalController : MonoBehaviour
         }
     }
 
-    private void SetCharacterIcon(int charID, string characterNameEn)
+    private void SetCharacterIcon(int charID, string characterName)
     {
         switch(charID)
         {
@@ -355,7 +355,7 @@ public class AIConversationRreturnModalController : MonoBehaviour
             case 14: m_characterImage.sprite = m_CharacterList[13]; break;
         }
 
-        m_characterName.text = characterNameEn;
+        m_characterName.text = characterName;
         // Every icon change also sets the character used for play. Later code reads
         // m_playCharacterID back as the current selection.
         PlayData.Instance.m_playCharacterID = charID;

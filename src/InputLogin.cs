@@ -31,17 +31,17 @@ public class InputLogin : MonoBehaviour
         // when it is missing, and the next line then throws.
         GameObject uGuiCanvas = GameObject.Find("uGuiCanvas");
 
-        GameObject obj = new GameObject();
-        obj.transform.SetParent(uGuiCanvas.transform, false);
-        obj.transform.localPosition = Vector3.zero;
-        obj.name = "Filter";
+        GameObject filter = new GameObject();
+        filter.transform.SetParent(uGuiCanvas.transform, false);
+        filter.transform.localPosition = Vector3.zero;
+        filter.name = "Filter";
         // The filter is sized to the reference resolution, so it covers the design-space canvas
         // whatever the screen aspect is.
-        obj.AddComponent<RectTransform>().sizeDelta = uGuiCanvas.GetComponent<CanvasScaler>().referenceResolution;
+        filter.AddComponent<RectTransform>().sizeDelta = uGuiCanvas.GetComponent<CanvasScaler>().referenceResolution;
 
 
         GameObject letterBox = Instantiate(Project.Common.DataManager.Instance.GetLeterBoxEnvision());
-        letterBox.transform.SetParent(obj.transform, false);
+        letterBox.transform.SetParent(filter.transform, false);
         // Zero offsets stretch the letterbox to fill the filter's rect, as far as its anchors
         // allow.
         letterBox.GetComponent<RectTransform>().offsetMin = Vector2.zero;

@@ -20,7 +20,7 @@ public class VocabularyPortalmodalController : Envision_PopupController
     /// <summary>
     /// 学習の開始/終了の通信で使用するクラスをインスタンス化
     /// </summary>
-    private LessonApiData isLessonApiData = default;
+    private LessonApiData _lessonApiData = default;
 
     // サイレントモード注意喚起
     [SerializeField] private SilentModeHeadsController m_silentModeHeadsController;
@@ -35,7 +35,7 @@ public class VocabularyPortalmodalController : Envision_PopupController
 
         // These components are added at runtime, so each opening of the modal creates fresh
         // instances on this object.
-        isLessonApiData = this.gameObject.AddComponent<LessonApiData>();
+        _lessonApiData = this.gameObject.AddComponent<LessonApiData>();
 
         //小分類別の問題数を取得・表示
         LightningDataManager lightningDataManager
@@ -45,8 +45,7 @@ public class VocabularyPortalmodalController : Envision_PopupController
         // prefab.
         if (lightningDataManager.Init())
         {
-            int num = lightningDataManager.isQuestions.Count;
-            m_questionNumText.text = string.Format("全{0}問", num);
+            m_questionNumText.text = string.Format("全{0}問", lightningDataManager.isQuestions.Count);
         }
 
         m_silentModeHeadsController.CheckVisibility();
@@ -85,10 +84,10 @@ public class VocabularyPortalmodalController : Envision_PopupController
         // Cancel press also blocks OK.
         isPush = true;
 
-        int isOrgCase = (int)PlayData.Instance.PlayGameInfo.isOrgCase;
-        int isOrgMid = PlayData.Instance.PlayGameInfo.smallItem.id;
-        yield return isLessonApiData.LessonStart(isOrgCase, isOrgMid);
-        if (isLessonApiData.isOrganizationStartResponse != null)
+        int contentCase = (int)PlayData.Instance.PlayGameInfo.isOrgCase;
+        int contentId = PlayData.Instance.PlayGameInfo.smallItem.id;
+        yield return _lessonApiData.LessonStart(contentCase, contentId);
+        if (_lessonApiData.isOrganizationStartResponse != null)
         {
             // The "don't show again" choice is stored only after the lesson start succeeds and
             // only when the heads-up was shown. An unchecked toggle never clears an earlier true
