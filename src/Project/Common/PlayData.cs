@@ -3621,8 +3621,9 @@ namespace Project.Common
                 }
 
                 Debug.Log("レッスンモード: " + this.PlayGameInfo.isOrgCase);
-				// SIMULATION, ROLEPLAYING, INTERVIEW and the unlisted cases keep the averaged talkScore.
-				// Every other listed content case forces it to -1, even if multi-choice points occurred.
+				// SIMULATION, ROLEPLAYING, INTERVIEW and the unlisted cases keep the averaged
+				// talkScore. Every other listed content case forces it to -1, even if multi-choice
+				// points occurred.
 				switch (this.PlayGameInfo.isOrgCase) {
 					//クイズはすべて-1に
 					case WebApiManager.OrganizationLessonListResponse.ContentCase.INTRODUCTION:
@@ -3664,7 +3665,7 @@ namespace Project.Common
 				} else {
 					//答えの数
 					int correctCount = 0;
-					int incorrectCount    = 0;
+					int incorrectCount = 0;
 					//どっちのフラグがあるか確認
 					for (int i=0; i<GameResult.answerList.Count; i++){
 						//0が来たら不正解
